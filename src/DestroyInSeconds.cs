@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DestroyInSeconds : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+		Destroy(gameObject,1f);
+	}
+}

@@ -1,0 +1,538 @@
+using System;
+using ExitGames.Client.Photon;
+using UnityEngine;
+
+public class NetworkSWAT : Photon.MonoBehaviour
+{
+	public Transform playerCamera;
+
+	public PlayerWeapons weapons;
+
+	private Transform t;
+
+	private Transform flash;
+
+	public Transform leftWeaponPos;
+
+	public Transform rightWeaponPos;
+
+	public Transform weapon;
+
+	public Transform flagCarriageNode;
+
+	private Vector3 correctPlayerPos = Vector3.zero;
+
+	private Quaternion correctPlayerRot = Quaternion.identity;
+
+	public GameObject blood;
+
+	public GameObject deathPrefab;
+
+	private Transform pName;
+
+	private Material pNameMaterial;
+
+	private Vector2 direction = Vector2.zero;
+
+	private static float nextSlowMotion;
+
+	private float speed = 1f;
+
+	private float nextFire = 0.1f;
+
+	public GameObject[] weaponList;
+
+	public AudioSource fireAS;
+
+	public AudioSource reloadAS;
+
+	public AudioClip[] weaponSounds;
+
+	public SkinnedMeshRenderer[] meshRenderers;
+
+	public Material[] outfits;
+
+	public LODGroup lodGroup;
+
+	private Rigidbody rigid;
+
+	private Collider col;
+
+	private int prevWeapon = -1;
+
+	public float health;
+
+	private InputControl control;
+
+	private Ironsights ironSight;
+
+	private Animator animator;
+
+	private bool reloading;
+
+	private bool isDead;
+
+	private bool reaction;
+
+	private bool fire;
+
+	private bool dying;
+
+	private float lastFire;
+
+	private float aim;
+
+	private float aimTo;
+
+	private float lastBlood;
+
+	private float nextBlood;
+
+	private float lastReaction;
+
+	private int state;
+
+	private int currentWeapon;
+
+	private FPSPlayer fpsPlayer;
+
+	private Camera vCam;
+
+	private TextMesh nameMesh;
+
+	public static PhotonView pView = null;
+
+	private void Awake()
+	{
+
+		LevelManager.instance.outfits = (Material[])outfits.Clone();
+		if (LevelManager.instance.isSinglePlayer)
+		{
+			t = base.transform.FindChild("FPS").FindChild("Player");
+			PlayerManager.AddPlayer(PhotonNetwork.player.ID, t, null, string.Empty);
+			UnityEngine.Object.DestroyImmediate(base.transform.FindChild("SWAT").gameObject);
+			UnityEngine.Object.DestroyImmediate(base.GetComponent<WalkieTalkie>());
+			UnityEngine.Object.DestroyImmediate(base.GetComponent<PhotonView>());
+			UnityEngine.Object.DestroyImmediate(base.GetComponent<NetworkSWAT>());
+			return;
+		}
+		base.gameObject.name += photonView.viewID;
+		if (!photonView.isMine)
+		{
+			UnityEngine.Object.DestroyImmediate(base.transform.FindChild("FPS").gameObject);
+			UnityEngine.Object.DestroyImmediate(base.GetComponent<TeamManager>());
+			t = base.transform.FindChild("SWAT");
+			if (photonView.owner != null)
+			{
+				PlayerManager.AddPlayer(photonView.ownerId, t, this, photonView.owner.name);
+				pName = t.GetComponentInChildren<TextMesh>().transform;
+				pName.GetComponent<TextMesh>().text = photonView.owner.name;
+				pNameMaterial = pName.GetComponent<Renderer>().material;
+				animator = t.GetComponent<Animator>();
+				flash = weapon.FindChild("Flash");
+				col = t.GetComponent<Collider>();
+				SetOutfit(PlayerManager.GetOutfit(photonView.ownerId));
+				SetFlag(PlayerManager.GetFlag(photonView.ownerId));
+				nameMesh = pName.GetComponent<TextMesh>();
+			}
+		}
+		else
+		{
+			pView = photonView;
+			UnityEngine.Object.DestroyImmediate(base.transform.FindChild("SWAT").gameObject);
+			t = base.transform.FindChild("FPS").FindChild("Player");
+			PlayerManager.AddPlayer(photonView.ownerId, t, this, photonView.owner.name);
+			control = t.GetComponent<InputControl>();
+			ironSight = t.GetComponent<Ironsights>();
+			fpsPlayer = t.GetComponent<FPSPlayer>();
+			PlayerManager.SetReady(PhotonNetwork.player.ID);
+			rigid = t.GetComponent<Rigidbody>();
+			col = t.GetComponent<Collider>();
+		}
+		correctPlayerPos = t.position;
+		correctPlayerRot = t.rotation;
+	}
+
+	public void Fire()
+	{
+		if (Time.time > lastFire + nextFire && !photonView.isMine && fireAS.isActiveAndEnabled)
+		{
+			lastFire = Time.time;
+			fireAS.Play();
+		}
+	}
+
+	public void Reload()
+	{
+		if (!photonView.isMine && !reloadAS.isPlaying && fireAS.isActiveAndEnabled)
+		{
+			reloadAS.Play();
+		}
+	}
+
+	private void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)
+	{
+		if (stream.isWriting)
+		{
+			if (!weapons || !weapons.CurrentWeaponBehaviorComponent)
+			{
+				return;
+			}
+			stream.SendNext(t.position + Vector3.down * 1.2f);
+			stream.SendNext(t.rotation);
+			stream.SendNext(playerCamera.forward.y);
+			state = 0;
+			if (control.moveY != 0f || control.moveX != 0f)
+			{
+				state = 1;
+			}
+			stream.SendNext(state);
+			stream.SendNext(control.moveX);
+			stream.SendNext(control.moveY);
+			stream.SendNext(weapons.CurrentWeaponBehaviorComponent.shooting);
+			stream.SendNext(ironSight.reloading);
+			stream.SendNext(reaction);
+			reaction = false;
+			stream.SendNext(weapons.currentWeapon);
+			stream.SendNext(fpsPlayer.hitPoints);
+			stream.SendNext(weapons.currentWeapon == 15);
+			return;
+		}
+		correctPlayerPos = (Vector3)stream.ReceiveNext();
+		correctPlayerRot = (Quaternion)stream.ReceiveNext() * Quaternion.Euler(0f, -15f, 0f);
+		aimTo = (float)stream.ReceiveNext();
+		state = (int)stream.ReceiveNext();
+		float num = (float)stream.ReceiveNext();
+		float num2 = (float)stream.ReceiveNext();
+		direction = new Vector2(num, num2);
+		if (state == 1)
+		{
+			speed = Mathf.Clamp(Mathf.Sqrt(num * num + num2 * num2), 0.4f, 1.2f);
+		}
+		else
+		{
+			speed = 1f;
+		}
+		fire = (bool)stream.ReceiveNext();
+		if (fire)
+		{
+			Fire();
+		}
+		reloading = (bool)stream.ReceiveNext();
+		if (reloading)
+		{
+			Reload();
+		}
+		reaction = (bool)stream.ReceiveNext();
+		currentWeapon = (int)stream.ReceiveNext();
+		if (prevWeapon != currentWeapon)
+		{
+			EnableWeapon(currentWeapon - 1);
+		}
+		prevWeapon = currentWeapon;
+		health = (float)stream.ReceiveNext();
+		if (!isDead && animator != null && animator.isInitialized)
+		{
+			animator.SetFloat(SWATAnimStates.vx, num);
+			animator.SetFloat(SWATAnimStates.vy, num2);
+			animator.SetBool(SWATAnimStates.rifle_fire, fire);
+			animator.SetBool(SWATAnimStates.reload, reloading);
+			if (reaction)
+			{
+				lastReaction = Time.time;
+				animator.SetTrigger(SWATAnimStates.reaction);
+			}
+			animator.SetBool(SWATAnimStates.knife, (bool)stream.ReceiveNext());
+		}
+	}
+
+	private void Update()
+	{
+		isDead = false;
+		PlayerData player = PlayerManager.GetPlayer(photonView.ownerId);
+		if (player != null)
+		{
+			isDead = !PlayerManager.GetPlayer(photonView.ownerId).alive;
+		}
+		if (!photonView.isMine)
+		{
+			if (animator != null && animator.isInitialized)
+			{
+				animator.SetBool(SWATAnimStates.death, isDead);
+				bool @bool = animator.GetBool(SWATAnimStates.knife);
+				if (Vector3.Distance(base.transform.position, correctPlayerPos) > 5f)
+				{
+					base.transform.position = correctPlayerPos;
+				}
+				base.transform.position = Vector3.Lerp(base.transform.position, correctPlayerPos, Time.deltaTime * 5f);
+				base.transform.rotation = Quaternion.Slerp(base.transform.rotation, correctPlayerRot, Time.deltaTime * 5f);
+				if (isDead)
+				{
+					aimTo = 0.3f;
+				}
+				aim = Mathf.Lerp(aim, aimTo, Time.deltaTime * 4f);
+				animator.SetFloat(SWATAnimStates.aim, aim - 0.1f);
+				if (reloading || @bool || Time.time < lastReaction + 2f || isDead)
+				{
+					weapon.localRotation = Quaternion.identity;
+				}
+				else
+				{
+					weapon.LookAt(leftWeaponPos);
+				}
+				float num = Mathf.Clamp(correctPlayerRot.eulerAngles.y - t.eulerAngles.y, -20f, 20f);
+				if (Mathf.Abs(num) > 1f && direction.magnitude < 0.05f)
+				{
+					animator.SetFloat(SWATAnimStates.vx, Mathf.SmoothStep(animator.GetFloat(SWATAnimStates.vx), Mathf.Clamp(num / 5f, -1f, 1f), Time.deltaTime * 4f));
+					animator.SetInteger(SWATAnimStates.state, 1);
+					animator.speed = Mathf.Abs(num) / 20f;
+				}
+				else
+				{
+					animator.SetInteger(SWATAnimStates.state, state);
+					animator.speed = speed;
+				}
+				if (vCam == null || !vCam.enabled || !vCam.gameObject.activeInHierarchy)
+				{
+					vCam = Camera.main;
+				}
+				Transform transform = vCam.transform;
+				Vector3 position = transform.position;
+				Vector3 vector = pName.position - transform.position;
+				Vector3 b = transform.position - pName.position;
+				b.x = (b.z = 0f);
+				pName.LookAt(transform.position - b);
+				pName.rotation = transform.rotation;
+				float num2 = 1f;
+				if (Physics.Raycast(position, t.position + Vector3.up * 2.75f - position, Vector3.Distance(t.position + Vector3.up * 2.75f, position), 1024))
+				{
+					num2 = 0f;
+				}
+				bool flag = false;
+				if (PlayerManager.GetMySelf != null)
+				{
+					flag = (PlayerManager.GetMySelf.team != PlayerManager.GetTeam(photonView.ownerId) || (PlayerManager.GetMySelf.team == PlayerManager.GetTeam(photonView.ownerId) && LevelManager.instance.gameMode == GameMode.Deathmatch));
+				}
+				pNameMaterial.color = ((!flag) ? new Color(0f, 0.9f, 0f, 0.7f) : new Color(1f, 0f, 0f, 0.7f));
+				pName.localScale = Vector3.Lerp(pName.localScale, Vector3.one * (num2 * Mathf.Clamp(vector.magnitude / 12f, 0.5f, 1.5f)), Time.deltaTime * 16f);
+				if (fire && !@bool && !isDead)
+				{
+					flash.localRotation = Quaternion.Euler(0f, 0f, (float)((int)(Time.time * 360f * Time.deltaTime * 77f / 17f) * 17 % 360));
+					flash.localScale = Vector3.one * UnityEngine.Random.Range(0.3f, 2f);
+					flash.GetComponent<Renderer>().enabled = (UnityEngine.Random.Range(1, 10) > 5);
+				}
+				else
+				{
+					flash.GetComponent<Renderer>().enabled = false;
+				}
+				if (photonView.owner != null && PlayerManager.GetPlayer(photonView.owner.ID) != null)
+				{
+					if (Time.time % 0.3f < 0.15f && PlayerManager.GetPlayer(photonView.owner.ID).isInvulnerable)
+					{
+						nameMesh.text = "R E S P A W N E D";
+					}
+					else
+					{
+						nameMesh.text = PlayerManager.GetPlayer(photonView.owner.ID).name;
+					}
+				}
+			}
+		}
+		else
+		{
+			health = fpsPlayer.hitPoints;
+			rigid.isKinematic = isDead;
+		}
+		col.enabled = !isDead;
+	}
+
+	public void GetDamage()
+	{
+		if (photonView.isMine)
+		{
+			reaction = true;
+		}
+		else
+		{
+			photonView.RPC("Reaction", photonView.owner, null);
+		}
+	}
+
+	public void ReceiveDamageFromPlayer(PlayerCollisionInfo p)
+	{
+		if (health >= 1f && !PlayerManager.GetInvulnerabality(photonView.ownerId))
+		{
+			photonView.RPC("ReceiveDamageFromPlayerRPC", photonView.owner, p.damage, p.playerID, (byte)p.team, p.limb, p.direction, p.force);
+			InstantiateBlood(p.hitPoint, p.hitNormal, p.hitAreaName == "BodyPartHead", true);
+			photonView.RPC("InstantiateBlood", PhotonTargets.Others, p.hitPoint, p.hitNormal, p.hitAreaName == "BodyPartHead", false);
+			GetDamage();
+		}
+	}
+
+	[PunRPC]
+	public void ReceiveDamageFromPlayerRPC(float damage, int id, byte team, string limb, Vector3 direction, int force)
+	{
+		if (LevelManager.instance.gameMode != GameMode.ZombieInfection)
+		{
+			bool flag = GetComponentInChildren<FPSPlayer>().ApplyDamage(damage, id, team);
+			if (flag)
+			{
+				if (LevelManager.instance.gameMode == GameMode.Deathmatch)
+				{
+					photonView.RPC("KillSelf", PhotonTargets.Others, limb, direction, force, PlayerManager.GetOutfit(PhotonNetwork.player.ID), PlayerPrefs.GetInt("Flag"));
+				}
+				else if (PlayerManager.GetTeam(PhotonNetwork.player.ID) == Team.Red)
+				{
+					photonView.RPC("KillSelf", PhotonTargets.Others, limb, direction, force, 9, PlayerPrefs.GetInt("Flag"));
+				}
+				else
+				{
+					photonView.RPC("KillSelf", PhotonTargets.Others, limb, direction, force, 1, PlayerPrefs.GetInt("Flag"));
+				}
+			}
+		}
+		else if (PlayerManager.GetTeam(PhotonNetwork.player.ID) == Team.Red)
+		{
+			bool flag2 = GetComponentInChildren<FPSPlayer>().ApplyDamage(damage / 8f, id, team);
+			if (flag2)
+			{
+				if (PlayerManager.GetTeam(PhotonNetwork.player.ID) == Team.Red)
+				{
+					photonView.RPC("KillSelf", PhotonTargets.Others, limb, direction, force, 11, PlayerPrefs.GetInt("Flag"));
+				}
+				else
+				{
+					photonView.RPC("KillSelf", PhotonTargets.Others, limb, direction, force, 1, PlayerPrefs.GetInt("Flag"));
+				}
+			}
+		}
+		else
+		{
+			LevelManager.instance.AddScore(id, 50f, false);
+			LevelManager.instance.AssignToTeam(Team.Red, false);
+			LevelManager.instance.CheckTeams();
+			LevelManager.instance.playerWeapons.DropWeapons();
+		}
+		LevelManager.instance.AddScore(id, damage * 0.032f, LevelManager.instance.fpsPlayer.hitPoints < 1f);
+	}
+
+	[PunRPC]
+	public void Reaction()
+	{
+		reaction = true;
+	}
+
+	[PunRPC]
+	public void ToggleBody(bool isOn, Vector3 position)
+	{
+		t.gameObject.SetActive(isOn);
+		if (isOn)
+		{
+			dying = false;
+			correctPlayerPos = position;
+			base.transform.position = position;
+		}
+	}
+
+	[PunRPC]
+	public void InstantiateBlood(Vector3 point, Vector3 normal, bool isHeadshot, bool isLocal)
+	{
+		if (Time.time > lastBlood + nextBlood)
+		{
+			lastBlood = Time.time;
+			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(blood, point, Quaternion.identity);
+			UnityEngine.Object.Destroy(gameObject, 2f);
+			if (isLocal && isHeadshot && Time.time > nextSlowMotion)
+			{
+				nextSlowMotion = Time.time + UnityEngine.Random.Range(15, 22);
+				gameObject.GetComponent<ParticleSystem>().startDelay = Vector3.Distance(Camera.main.transform.position, point) / 2f;
+				GameObject gameObject2 = UnityEngine.Object.Instantiate((GameObject)Resources.Load("SlowMotionCamera"));
+				gameObject2.transform.position = point + normal * 1.25f;
+				gameObject2.transform.forward = -normal;
+			}
+		}
+	}
+
+	[PunRPC]
+	public void KillSelf(string limb, Vector3 direction, int force, int outfit, int flag)
+	{
+		if (!dying)
+		{
+			dying = true;
+			if (LevelManager.instance.gameMode == GameMode.Deathmatch)
+			{
+				animator.SetBool(SWATAnimStates.death, true);
+				return;
+			}
+			CreateRagdoll component = (UnityEngine.Object.Instantiate(deathPrefab, base.transform.position, base.transform.rotation) as GameObject).GetComponent<CreateRagdoll>();
+			component.targetCharacter = t;
+			component.hitDirection = direction;
+			component.hitLimb = limb;
+			component.force = force;
+			component.Instantiate(outfit, flag);
+			ToggleBody(false, correctPlayerPos);
+		}
+	}
+
+	private void EnableWeapon(int weapon)
+	{
+		for (int i = 0; i < weaponList.Length; i++)
+		{
+			weaponList[i].SetActive(false);
+		}
+		if (weapon >= 0)
+		{
+			fireAS.clip = weaponSounds[weapon];
+			weaponList[weapon].SetActive(true);
+		}
+	}
+
+	public void SetOutfit(int outfit)
+	{
+		for (int i = 0; i < meshRenderers.Length; i++)
+		{
+			if (meshRenderers[i] != null)
+			{
+				meshRenderers[i].material = outfits[outfit];
+			}
+		}
+		LightBulbs componentInChildren = GetComponentInChildren<LightBulbs>();
+		if (componentInChildren != null)
+		{
+			componentInChildren.GetAffectedMaterials();
+		}
+	}
+
+	public void SetFlag(int f)
+	{
+		for (int i = 0; i < meshRenderers.Length; i++)
+		{
+			if (meshRenderers[i] != null)
+			{
+				meshRenderers[i].materials[1].SetTextureOffset("_MainTex", Utility.GetFlagOffset(f));
+			}
+		}
+	}
+
+	private void OnPhotonPlayerConnected(PhotonPlayer newPlayer)
+	{
+	}
+
+	private void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
+	{
+		if (photonView.owner == null && base.gameObject != null)
+		{
+			photonView.ownerId = PhotonNetwork.player.ID;
+			PhotonNetwork.Destroy(base.gameObject);
+		}
+	}
+
+	private void LateUpdate()
+	{
+		if (photonView.owner == null)
+		{
+			photonView.ownerId = PhotonNetwork.player.ID;
+			PhotonNetwork.Destroy(base.gameObject);
+		}
+	}
+}

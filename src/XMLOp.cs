@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using System.Xml.Serialization;
+using UnityEngine;
+
+public class XMLOp
+{
+	/// <summary>
+	/// Creates or overwrites the file at path; the serializer writes straight to the writer's
+	/// underlying stream.
+	/// </summary>
+	public static void Serialize(object item, string path)
+	{
+		System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(item.GetType());
+		StreamWriter streamWriter = new StreamWriter(path);
+		ser.Serialize(streamWriter.BaseStream, item);
+		streamWriter.Close();		
+	}
+	
+	public static List<T> DeserializeListFromString<T>(string fileContents)
+	{
+		System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(typeof(List<T>));
+		StringReader sr = new StringReader(fileContents);
+		XmlTextReader r = new XmlTextReader(sr);
+		// No resolver: DTDs and external entities in the text are not fetched.
+		r.XmlResolver = null;
+		List<T> a = (List<T>)ser.Deserialize(r);
+		sr.Close();
+		return a;
+	}
+	
+	public static object DeserializeFromXML<T>(string path)
+	{
+		System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(typeof(T));
+		StreamReader streamReader = new StreamReader(path);
+		object anyObj = ser.Deserialize(streamReader.BaseStream);
+		streamReader.Close();
+		return anyObj;
+	}
+	
+	/// <summary>
+	/// Returns object; callers cast to T. Malformed XML surfaces as InvalidOperationException from
+	/// XmlSerializer.
+	/// </summary>
+	public static object DeserializeFromString<T>(string fileContents)
+	{
+		System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(typeof(T));
+		StringReader sr = new StringReader(fileContents);
+		XmlTextReader r = new XmlTextReader(sr);
+		r.XmlResolver = null;
+		object anyObj = ser.Deserialize(r);
+		sr.Close();
+		r.Close();
+		return anyObj;
+	}
+}
