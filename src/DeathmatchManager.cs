@@ -175,11 +175,11 @@ public class DeathmatchManager : LevelManager, IGUI {
         // Resume and Main menu buttons
         GUI.skin.button.fontSize = DGUI.FontSize3XLarge;
 
-        if( DGUI.Button( left: 10f, top: 15f, width: 9f, height: 2f, label: "RESUME") ) {
+        if( DGUI.Button( left: 10f, top: 15f, width: 9f, height: 2f, content: "RESUME") ) {
             ToggleGame();
         }
 
-        if( DGUI.Button( left: 21f, top: 15f, width: 9f, height: 2f, label: "LEAVE GAME" ) ) {
+        if( DGUI.Button( left: 21f, top: 15f, width: 9f, height: 2f, content: "LEAVE GAME" ) ) {
             GoBackToMenu();
         }
     }

@@ -171,7 +171,7 @@ public class ZombieInfectionManager : LevelManager, IGUI
 		GUI.skin.button.fontSize = DGUI.FontSize3XLarge;
 		if (isWinnerOn)
 		{
-			DGUI.Box(8.0f, 7.0f, 24.0f, 6.0f);
+			DGUI.Box(8.0f, 7.0f, 24.0f, 6.0f, string.Empty);
 			GUI.skin.label.alignment = TextAnchor.UpperCenter;
 			switch (winningTeam)
 			{
@@ -204,7 +204,7 @@ public class ZombieInfectionManager : LevelManager, IGUI
 	{
 		int blueCount = 0, redCount = 0;
 		
-		DGUI.Box(1.0f, 1.0f, 38.0f, 17.0f);
+		DGUI.Box(1.0f, 1.0f, 38.0f, 17.0f, string.Empty);
 		
 		GUI.skin.label.fontSize = DGUI.FontSize3XLarge;
 		GUI.skin.label.alignment = TextAnchor.MiddleLeft;

@@ -1,0 +1,242 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+// One run of the game: the command reader of DESIGN.md §6. Execute returns the log lines raised since the
+// last command and the screen when it changed.
+public class Session
+{
+	const BindingFlags All = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+	static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+	static bool registered;
+	static Session current;
+	static readonly Action<string> onLog = s => current.log.Add(s);
+	readonly List<string> log = new List<string>();
+	string shown;
+
+	public bool Ended { get; private set; }
+
+	public Session(string dataDir, int seed)
+	{
+		Engine.Reset();
+		PhotonNetwork.Reset();
+		ResetStatics();
+		Directory.CreateDirectory(dataDir);
+		Application.persistentDataPath = Path.GetFullPath(dataDir);
+		PlayerPrefs.Reload();
+		UnityEngine.Random.InitState(seed);
+		if (!registered)
+		{
+			registered = true;
+			Scenes.RegisterAll();
+		}
+		current = this;
+		Engine.Logged -= onLog;
+		Engine.Logged += onLog;
+		Application.LoadLevel("intro");
+	}
+
+	// A new session is a new app start: the game's statics go back to their first values, and the
+	// plug-ins' static events drop the handlers of the last run's objects.
+	static void ResetStatics()
+	{
+		foreach (var t in typeof(MenuManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+		{
+			foreach (var f in t.GetFields(All).Where(f => f.IsStatic && !f.IsLiteral && !f.IsInitOnly))
+				f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+			if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
+		}
+		foreach (var t in typeof(EasyButton).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+			foreach (var e in t.GetEvents(All).Where(e => e.GetAddMethod(true).IsStatic))
+			{
+				var f = t.GetField(e.Name, All);
+				if (f != null) f.SetValue(null, null);
+			}
+	}
+
+	public string Screen()
+	{
+		var sb = new StringBuilder("--- " + Application.loadedLevelName + " ---\n");
+		foreach (var c in GUI.Controls)
+		{
+			var text = (c.Text ?? "").Replace("\n", " ");
+			string on = c.On ? " (on)" : c.Kind == "Toggle" ? " (off)" : "";
+			if (c.Clickable) sb.Append("[" + c.Kind + (c.Enabled ? "" : "-disabled") + "] " + text + on + "\n");
+			else if (text.Trim() != "") sb.Append(c.Kind + ": " + text + "\n");
+		}
+		return sb.ToString();
+	}
+
+	public string Execute(string line)
+	{
+		line = line.Trim();
+		int sp = line.IndexOf(' ');
+		string cmd = sp < 0 ? line : line.Substring(0, sp), arg = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+		string note = null;
+		bool always = cmd == "screen";
+		try
+		{
+			note = Run(cmd, arg);
+		}
+		catch (NotImplementedException)
+		{
+			note = cmd + ": not available yet";
+		}
+		catch (Exception e)
+		{
+			note = cmd + ": " + e.GetType().Name + ": " + e.Message;
+		}
+		if (Engine.QuitRequested) Ended = true;
+		var sb = new StringBuilder();
+		foreach (var l in log) sb.Append(l + "\n");
+		log.Clear();
+		if (note != null) sb.Append(note + "\n");
+		var screen = Screen();
+		if (always || screen != shown) sb.Append(screen);
+		shown = screen;
+		return sb.ToString();
+	}
+
+	string Run(string cmd, string arg)
+	{
+		var a = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		switch (cmd)
+		{
+			case "": case "screen": return null;
+			case "wait": Engine.Run(F(a[0])); return null;
+			case "click": return Click(() => GUI.PostClick(arg), arg);
+			case "tap": return Click(() => GUI.PostTap(F(a[0]) * UnityEngine.Screen.width / 40f, F(a[1]) * UnityEngine.Screen.height / 20f), arg);
+			case "type": GUI.PostText(arg); return Frames(2);
+			case "slide": GUI.PostSlider(F(a[0])); return Frames(2);
+			case "key": Input.PressKey(arg); return Frames(3);
+			case "press": Find(arg).GetComponent<EasyButton>().Press(); return Frames(2);
+			case "release": Find(arg).GetComponent<EasyButton>().Release(); return Frames(2);
+			case "move": Find("MoveJoystick").GetComponent<EasyJoystick>().JoystickAxis = new Vector2(F(a[0]), F(a[1])); return Frames(1);
+			case "aim": return Aim(arg);
+			case "goto": return Goto(arg);
+			case "join": PhotonNetwork.SimulateJoin(arg); return Frames(2);
+			case "leave": PhotonNetwork.SimulateLeave(arg); return Frames(2);
+			case "remote": return Remote(a);
+			case "pause":
+				Engine.Broadcast("OnApplicationFocus", false);
+				Engine.Broadcast("OnApplicationPause", true);
+				return Frames(1);
+			case "resume":
+				Engine.Broadcast("OnApplicationPause", false);
+				Engine.Broadcast("OnApplicationFocus", true);
+				return Frames(1);
+			case "notify": Prime31.EtceteraAndroid.DeliverDueNotifications(); return Frames(1);
+			case "quit":
+				Engine.Broadcast("OnApplicationQuit");
+				Ended = true;
+				return null;
+		}
+		return "unknown command: " + cmd;
+	}
+
+	static float F(string s)
+	{
+		return float.Parse(s, Inv);
+	}
+
+	static string Frames(int n)
+	{
+		for (int i = 0; i < n && !Engine.QuitRequested; i++) Engine.Frame();
+		return null;
+	}
+
+	// Posts the click again each frame until a control takes it (a blinking button may be missing
+	// for a few frames), then lets the result show.
+	static string Click(Action post, string what)
+	{
+		for (int i = 0; i < 30; i++)
+		{
+			post();
+			Engine.Frame();
+			if (GUI.LastClickHit) return Frames(2);
+		}
+		return "nothing to click: " + what;
+	}
+
+	static GameObject Find(string name)
+	{
+		var go = GameObject.Find(name);
+		if (go == null) throw new ArgumentException("no object " + name);
+		return go;
+	}
+
+	static FPSPlayer Player()
+	{
+		if (FPSPlayer.me == null) throw new InvalidOperationException("no player");
+		return FPSPlayer.me;
+	}
+
+	static Transform Target(string name)
+	{
+		if (name != "zombie") return Find(name).transform;
+		var p = Player().transform.position;
+		var z = Object.FindObjectsOfType<NetworkZombie>().OrderBy(n => (n.transform.position - p).sqrMagnitude).FirstOrDefault();
+		if (z == null) throw new ArgumentException("no zombie");
+		return z.transform;
+	}
+
+	static Vector3 Centre(Transform t)
+	{
+		var c = t.GetComponentInChildren<Collider>();
+		return c != null ? c.bounds.center : t.position;
+	}
+
+	string Aim(string name)
+	{
+		var look = Player().MouseLookComponent;
+		var d = Centre(Target(name)) - look.cameraObj.position;
+		look.playerObj.rotation = Quaternion.Euler(0, Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg, 0);
+		look.cameraObj.rotation = Quaternion.LookRotation(d);
+		look.CorrectLook();
+		return Frames(1);
+	}
+
+	// Into a trigger (a repair area), else 1.5 m short of the object, at the player's height.
+	string Goto(string name)
+	{
+		var p = Player().transform;
+		var t = Target(name);
+		var c = t.GetComponentInChildren<Collider>();
+		var at = Centre(t);
+		if (c == null || !c.isTrigger)
+		{
+			var away = p.position - at;
+			away.y = 0;
+			at += (away.sqrMagnitude > 0.01f ? away.normalized : Vector3.back) * 1.5f;
+		}
+		at.y = p.position.y;
+		p.position = at;
+		return Frames(2);
+	}
+
+	// remote NAME RPC ARGS: the RPC goes to NAME's avatar when it has that method, else to NetworkManager.
+	string Remote(string[] a)
+	{
+		var from = PhotonNetwork.playerList.FirstOrDefault(p => p.name == a[0]);
+		if (from == null) return "no player " + a[0];
+		var view = Object.FindObjectsOfType<PhotonView>().FirstOrDefault(v => v.ownerId == from.ID
+			&& v.GetComponents<MonoBehaviour>().Any(m => m.GetType().GetMethod(a[1], All & ~BindingFlags.DeclaredOnly) != null))
+			?? NetworkManager.me.GetComponent<PhotonView>();
+		var args = a.Skip(2).Select(s =>
+		{
+			int i;
+			float f;
+			if (int.TryParse(s, NumberStyles.Integer, Inv, out i)) return (object)i;
+			if (float.TryParse(s, NumberStyles.Float, Inv, out f)) return f;
+			return s;
+		}).ToArray();
+		PhotonNetwork.SimulateRPC(from, view, a[1], args);
+		return Frames(2);
+	}
+}

@@ -1,0 +1,6 @@
+public enum BarrierSoundFX
+{
+	Drop,
+	Hit,
+	Restore
+}

@@ -1,0 +1,6 @@
+public enum HAlign
+{
+	CENTER,
+	LEFT,
+	RIGHT
+}

@@ -1,0 +1,7 @@
+public enum InputEvent
+{
+	Down,
+	Up,
+	On,
+	Canceled
+}

@@ -1,0 +1,9 @@
+public enum JoystickSetupState
+{
+	Fire,
+	Reload,
+	Switch,
+	Repair,
+	Escape,
+	Complete
+}

@@ -1,0 +1,10 @@
+public enum PlayerState
+{
+	Alive,
+	Invulnerable,
+	Spectating,
+	Dead,
+	End,
+	Dying,
+	Disconnect
+}

@@ -1,0 +1,6 @@
+public enum PurchaseState
+{
+	None,
+	Failed,
+	Completed
+}

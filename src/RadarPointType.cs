@@ -1,0 +1,10 @@
+public enum RadarPointType
+{
+	Enemy,
+	Friendly,
+	RescueZone,
+	Hostage,
+	Player,
+	BlueFlag,
+	RedFlag
+}

@@ -1,0 +1,5 @@
+public enum RepairState
+{
+	None,
+	Repairing
+}

@@ -1,0 +1,8 @@
+public enum ScrollType
+{
+	None,
+	Filters,
+	Rooms,
+	Buy,
+	Mode
+}

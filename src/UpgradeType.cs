@@ -1,0 +1,6 @@
+public enum UpgradeType
+{
+	Damage,
+	ClipSize,
+	Range
+}

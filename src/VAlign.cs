@@ -1,0 +1,6 @@
+public enum VAlign
+{
+	CENTER,
+	TOP,
+	BOTTOM
+}
