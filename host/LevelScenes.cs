@@ -4,7 +4,9 @@ using UnityEngine;
 // and the prefabs and resources the level scripts load.
 public static class LevelScenes
 {
-	public const int GroundLayer = 0, TriggerLayer = 2, RescueZoneLayer = 29;
+	// Barrier pieces sit on Ignore Raycast (2) so shots over them reach the zombies; the triggers stay on
+	// Default (FPSPlayer makes layer 8 ignore layers 2 and 9-13).
+	public const int GroundLayer = 0, PieceLayer = 2, RescueZoneLayer = 29;
 	static readonly string[] ButtonNames = { "PauseButton", "ShopButton", "SkipButton", "HealthPackButton",
 		"PrimaryFireButton", "SecondaryFireButton", "ReloadButton", "SwitchWeaponsButton", "RepairButton", "TalkButton" };
 
@@ -35,6 +37,7 @@ public static class LevelScenes
 		GameObject g = new GameObject(name);
 		if (parent != null) g.transform.parent = parent;
 		g.transform.localPosition = localPos;
+		g.transform.localRotation = Quaternion.identity;
 		if (tag != null) g.tag = tag;
 		g.layer = layer;
 		return g;
@@ -79,7 +82,7 @@ public static class LevelScenes
 		GameObject fpsPUN = PlayerPrefab.Build(true);
 		Resources.Register("FpsPUN", fpsPUN);
 		singleFPS = PlayerPrefab.Build(false);
-		Resources.Register("FPS", singleFPS);
+		Resources.Register("SingleFPS", singleFPS);
 
 		zombies = new GameObject[Strings.ZombiePrefabNames.Length];
 		for (int i = 0; i < zombies.Length; i++)
@@ -126,6 +129,7 @@ public static class LevelScenes
 		h.agent = g.AddComponent<NavMeshAgent>();
 		h.agent.speed = 3.5f;
 		h.animator = g.AddComponent<Animator>();
+		h.isCarriable = true;
 		h.hostageTeam = Team.Red;
 		h.returnTime = 30f;
 		h.skin = Art.Skin();
@@ -249,8 +253,7 @@ public static class LevelScenes
 		b.barriers = new GameObject[4];
 		for (int i = 0; i < 4; i++)
 		{
-			GameObject piece = Obj("Piece" + i, g.transform, new Vector3(0f, 0.25f + i * 0.25f, 0f), null, TriggerLayer);
-			piece.transform.localRotation = Quaternion.identity;
+			GameObject piece = Obj("Piece" + i, g.transform, new Vector3(0f, 0.25f + i * 0.25f, 0f), null, PieceLayer);
 			Box(piece, new Vector3(3f, 0.2f, 0.1f), false);
 			Mesh(piece, "BarrierPiece");
 			Rigidbody rb = piece.AddComponent<Rigidbody>();
@@ -259,8 +262,8 @@ public static class LevelScenes
 			piece.AddComponent<BarrierRepairer>();
 			b.barriers[i] = piece;
 		}
-		Box(Obj("RepairTrigger", g.transform, new Vector3(0f, 1f, -1.5f), Strings.TagRepairTrigger, TriggerLayer), new Vector3(4f, 2f, 2f), true);
-		Box(Obj("BreakTrigger", g.transform, new Vector3(0f, 1f, 1.5f), Strings.TagBreakTrigger, TriggerLayer), new Vector3(4f, 2f, 2f), true);
+		Box(Obj("RepairTrigger", g.transform, new Vector3(0f, 1f, -1.5f), Strings.TagRepairTrigger), new Vector3(4f, 2f, 2f), true);
+		Box(Obj("BreakTrigger", g.transform, new Vector3(0f, 1f, 1.5f), Strings.TagBreakTrigger), new Vector3(4f, 2f, 2f), true);
 	}
 
 	static void Flag(Team team, Vector3 position, int viewId)
@@ -273,6 +276,7 @@ public static class LevelScenes
 		c.isTrigger = true;
 		g.AddComponent<PhotonView>().viewID = viewId;
 		FlagManager f = g.AddComponent<FlagManager>();
+		f.isCarriable = true;
 		f.flagTeam = team;
 		f.returnTime = 30f;
 		f.skin = Art.Skin();

@@ -6,7 +6,7 @@ using UnityEngine;
 // destroys the rest, so both builds carry both.
 public static class PlayerPrefab
 {
-	public const int PlayerLayer = 8, RemotePlayerLayer = 11, IgnoreRaycastLayer = 2;
+	public const int RemotePlayerLayer = 11, IgnoreRaycastLayer = 2;
 	public const int KnifeIndex = 15;
 	public static readonly string[] BodyParts = { "BodyPartHead", "mixamorig:Spine1", "mixamorig:Hips" };
 	static readonly Vector3[] BodyPartPositions = { new Vector3(0f, 1.65f, 0f), new Vector3(0f, 1.25f, 0f), new Vector3(0f, 0.5f, 0f) };
@@ -23,6 +23,7 @@ public static class PlayerPrefab
 		GameObject root = Engine.Prefab(online ? "FpsPUN" : "SingleFPS");
 		// NetworkSWAT first: its Awake removes what this copy does not use before the rest wakes.
 		NetworkSWAT swat = root.AddComponent<NetworkSWAT>();
+		swat.health = 100f;
 		root.AddComponent<PhotonView>();
 		// Online the walkie-talkie is a network object of its own; NetworkSWAT removes this one
 		// in single play, and TeamManager from the other players' copies.
@@ -48,13 +49,15 @@ public static class PlayerPrefab
 
 	static void BuildLocal(GameObject fps, NetworkSWAT swat)
 	{
-		GameObject player = Obj("Player", fps.transform, new Vector3(0f, 1f, 0f), PlayerLayer);
+		// Default layer: FPSPlayer makes layer 8 ignore the triggers' layer 2 (repair areas).
+		GameObject player = Obj("Player", fps.transform, new Vector3(0f, 1f, 0f));
 		player.tag = Strings.TagPlayer;
 		CapsuleCollider capsule = player.AddComponent<CapsuleCollider>();
 		capsule.radius = 0.4f;
 		capsule.height = 2f;
 		player.AddComponent<Rigidbody>().useGravity = false;
 		FPSPlayer fpsPlayer = player.AddComponent<FPSPlayer>();
+		fpsPlayer.hitPoints = 100f;
 		player.AddComponent<InputControl>();
 		player.AddComponent<Ironsights>();
 		FPSRigidBodyWalker walker = player.AddComponent<FPSRigidBodyWalker>();
@@ -138,10 +141,10 @@ public static class PlayerPrefab
 		fpsPlayer.levelLoadFadeObj = levelLoadFade;
 	}
 
-	// Everything but Ignore Raycast and the local player's own layer.
+	// Everything but Ignore Raycast (triggers, barrier pieces); WeaponBehavior skips its own player.
 	static LayerMask BulletMask()
 	{
-		return ~((1 << IgnoreRaycastLayer) | (1 << PlayerLayer));
+		return ~(1 << IgnoreRaycastLayer);
 	}
 
 	static GameObject Weapon(int index, Transform parent)

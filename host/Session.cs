@@ -25,8 +25,8 @@ public class Session
 	public Session(string dataDir, int seed)
 	{
 		Engine.Reset();
-		PhotonNetwork.Reset();
 		ResetStatics();
+		PhotonNetwork.Reset();
 		Directory.CreateDirectory(dataDir);
 		Application.persistentDataPath = Path.GetFullPath(dataDir);
 		PlayerPrefs.Reload();
@@ -42,22 +42,16 @@ public class Session
 		Application.LoadLevel("intro");
 	}
 
-	// A new session is a new app start: the game's statics go back to their first values, and the
-	// plug-ins' static events drop the handlers of the last run's objects.
+	// A new session is a new app start: the statics of the game and of the plug-in stand-ins go back to
+	// their first values.
 	static void ResetStatics()
 	{
-		foreach (var t in typeof(MenuManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+		foreach (var t in typeof(MenuManager).Assembly.GetTypes().Concat(typeof(EasyButton).Assembly.GetTypes()).Where(t => !t.ContainsGenericParameters))
 		{
 			foreach (var f in t.GetFields(All).Where(f => f.IsStatic && !f.IsLiteral && !f.IsInitOnly))
 				f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
 			if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
 		}
-		foreach (var t in typeof(EasyButton).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
-			foreach (var e in t.GetEvents(All).Where(e => e.GetAddMethod(true).IsStatic))
-			{
-				var f = t.GetField(e.Name, All);
-				if (f != null) f.SetValue(null, null);
-			}
 	}
 
 	public string Screen()
@@ -92,7 +86,7 @@ public class Session
 		{
 			note = cmd + ": " + e.GetType().Name + ": " + e.Message;
 		}
-		if (Engine.QuitRequested) Ended = true;
+		if (Engine.QuitRequested && !Ended) Quit();
 		var sb = new StringBuilder();
 		foreach (var l in log) sb.Append(l + "\n");
 		log.Clear();
@@ -132,12 +126,15 @@ public class Session
 				Engine.Broadcast("OnApplicationFocus", true);
 				return Frames(1);
 			case "notify": Prime31.EtceteraAndroid.DeliverDueNotifications(); return Frames(1);
-			case "quit":
-				Engine.Broadcast("OnApplicationQuit");
-				Ended = true;
-				return null;
+			case "quit": Quit(); return null;
 		}
 		return "unknown command: " + cmd;
+	}
+
+	void Quit()
+	{
+		Engine.Broadcast("OnApplicationQuit");
+		Ended = true;
 	}
 
 	static float F(string s)

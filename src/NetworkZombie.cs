@@ -15,12 +15,9 @@ public class NetworkZombie : Photon.MonoBehaviour
 	public AudioClip attackClip;
 	public AudioClip deathClip;
 
-	[HideInInspector]
-	public float health = 100f;
-	[HideInInspector]
-	public ZombieSpawn spawnType;
-
 	private static float nextSlowMotion;
+
+	private float health = 100f;
 
 	private NavMeshAgent agent;
 	private Animator animator;
@@ -32,6 +29,7 @@ public class NetworkZombie : Photon.MonoBehaviour
 	private int targetId = -1;
 	private Transform target;
 	private float nextAttack;
+	private float barrierAttackEnd;
 	private float nextTargetCheck;
 	private Vector3 correctPosition;
 	private Quaternion correctRotation;
@@ -108,7 +106,6 @@ public class NetworkZombie : Photon.MonoBehaviour
 
 	public void SetInitials(ZombieSpawn zombieSpawn, float health)
 	{
-		spawnType = zombieSpawn;
 		this.health = isBoss ? health * Constants.BossHealthMultiplier : health;
 		animator.SetInteger(Strings.AnimParamState, (int)zombieSpawn);
 	}
@@ -133,13 +130,14 @@ public class NetworkZombie : Photon.MonoBehaviour
 
 		if (barrier != null)
 		{
-			if (barrier.Health > 0f)
+			if (barrier.Health > 0f && (!isAtBarrier || Time.time < barrierAttackEnd))
 			{
 				AttackBarrier();
 				return;
 			}
 
-			// The barrier is down: the zombie goes through and never comes back to it.
+			// The barrier is down or the attack time is over: the zombie goes through and never
+			// comes back to it.
 			if (isAtBarrier)
 			{
 				barrier.ToggleBreakArea(false);
@@ -189,6 +187,7 @@ public class NetworkZombie : Photon.MonoBehaviour
 		if (!isAtBarrier)
 		{
 			isAtBarrier = true;
+			barrierAttackEnd = Time.time + Constants.BarrierAttackDuration;
 			agent.Stop();
 			barrier.ToggleBreakArea(true);
 			animator.SetBool(Strings.AnimParamRipOff, true);
@@ -196,9 +195,8 @@ public class NetworkZombie : Photon.MonoBehaviour
 
 		if (Time.time >= nextAttack)
 		{
-			// One zombie alone brings a full barrier down in BarrierAttackDuration seconds.
 			nextAttack = Time.time + Constants.ZombieAttackTimeout;
-			barrier.DamageBarrier(100f * Constants.ZombieAttackTimeout / Constants.BarrierAttackDuration);
+			barrier.DamageBarrier(Random.Range(Constants.ZombieBarrierDamageMin, Constants.ZombieBarrierDamageMax));
 		}
 	}
 

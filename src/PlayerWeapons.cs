@@ -21,7 +21,7 @@ public class PlayerWeapons : MonoBehaviour
 
 	private void Awake()
 	{
-		// Inactive weapons get no Awake, yet the shop fills and upgrades them, so all start now.
+		// The shop fills and upgrades weapons not in hand too, so every weapon takes its stats now.
 		for (int i = 0; i < weaponOrder.Length; i++)
 			weaponOrder[i].GetComponent<WeaponBehavior>().ResetAmmo();
 		// FPSPlayer.Start reads the weapon in hand, so it is chosen here.

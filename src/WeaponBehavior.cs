@@ -49,14 +49,6 @@ public class WeaponBehavior : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The clip size table's current level. WeaponAttribute.ClipSize returns a fixed 9979 instead.
-	/// </summary>
-	private static int ClipSize(WeaponAttribute attribute)
-	{
-		return (int)attribute.ClipSizeUpgradeInfo.Current;
-	}
-
-	/// <summary>
 	/// Takes the stats from the WeaponAttribute and fills the clip and the reserve. PlayerWeapons
 	/// calls it for every weapon when the player is made.
 	/// </summary>
@@ -67,7 +59,7 @@ public class WeaponBehavior : MonoBehaviour
 		{
 			damage = attribute.Damage;
 			range = attribute.Range;
-			bulletsPerClip = ClipSize(attribute);
+			bulletsPerClip = (int)attribute.ClipSize;
 			force = attribute.Force;
 		}
 		bulletsToReload = bulletsPerClip;
@@ -76,8 +68,7 @@ public class WeaponBehavior : MonoBehaviour
 	}
 
 	/// <summary>
-	/// value is the stat's new value, as WeaponAttribute.Upgrade returns it (the clip size is read
-	/// from the attribute, see ClipSize).
+	/// value is the stat's new value, as WeaponAttribute.Upgrade returns it.
 	/// </summary>
 	public void Upgrade(UpgradeType upgradeType, float value)
 	{
@@ -90,8 +81,7 @@ public class WeaponBehavior : MonoBehaviour
 				range = value;
 				break;
 			case UpgradeType.ClipSize:
-				WeaponAttribute attribute = GetAttribute();
-				bulletsPerClip = attribute != null ? ClipSize(attribute) : (int)value;
+				bulletsPerClip = (int)value;
 				bulletsToReload = bulletsPerClip;
 				break;
 		}

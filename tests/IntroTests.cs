@@ -13,11 +13,15 @@ public class IntroTests
 	[Fact]
 	public void SkipAfterFiveSecondsOpensTheMenu()
 	{
-		var s = new Session(NewDir(), 1);
-		Assert.Contains("[Button] Skip >>", s.Execute("wait 6"));
+		var dir = NewDir();
+		var s = new Session(dir, 1);
+		var screen = s.Execute("wait 6");
+		Assert.Contains("[Button] Skip >>", screen);
+		Assert.DoesNotContain("Skip Forever", screen);
 		s.Execute("click Skip >>");
 		Assert.Equal("menu", Application.loadedLevelName);
 		Assert.Contains("[Button] OFFLINE - MOD jdoe", s.Screen());
+		Directory.Delete(dir, true);
 	}
 
 	[Fact]
@@ -31,6 +35,7 @@ public class IntroTests
 		s = new Session(dir, 1);
 		s.Execute("wait 1");
 		Assert.Equal("menu", Application.loadedLevelName);
-		Assert.Contains("ONLINE - modsite.example", s.Screen());
+		Assert.Contains("[Button] ONLINE - modsite.example", s.Screen());
+		Directory.Delete(dir, true);
 	}
 }

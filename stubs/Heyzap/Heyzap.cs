@@ -10,11 +10,11 @@ namespace Heyzap
 		public static void ShowMediationTestSuite() { }
 	}
 
-	// hidden DontDestroyOnLoad object whose Update delivers the queued listener calls
+	// hidden DontDestroyOnLoad object whose Update delivers the listener calls queued before it
 	class HeyzapPump : UnityEngine.MonoBehaviour
 	{
 		static HeyzapPump s_Pump;
-		static readonly List<KeyValuePair<int, Action>> s_Queue = new List<KeyValuePair<int, Action>>();
+		static List<Action> s_Queue = new List<Action>();
 
 		internal static void Later(Action a)
 		{
@@ -25,14 +25,14 @@ namespace Heyzap
 				UnityEngine.Object.DontDestroyOnLoad(go);
 				s_Pump = go.AddComponent<HeyzapPump>();
 			}
-			s_Queue.Add(new KeyValuePair<int, Action>(UnityEngine.Time.frameCount, a));
+			s_Queue.Add(a);
 		}
 
 		void Update()
 		{
-			List<KeyValuePair<int, Action>> due = s_Queue.FindAll(p => p.Key < UnityEngine.Time.frameCount);
-			s_Queue.RemoveAll(p => p.Key < UnityEngine.Time.frameCount);
-			foreach (KeyValuePair<int, Action> p in due) p.Value();
+			List<Action> due = s_Queue;
+			s_Queue = new List<Action>();
+			foreach (Action a in due) a();
 		}
 	}
 

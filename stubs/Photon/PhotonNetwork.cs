@@ -351,9 +351,11 @@ public static class PhotonNetwork
 
 	// Messages, RPCs and serialization.
 
+	/// <summary>As Unity's SendMessage in PUN: a handler without parameters gets the message too.</summary>
 	private static void Send(string message, params object[] args)
 	{
 		Engine.Broadcast(message, args);
+		if (args.Length > 0) Engine.Broadcast(message);
 	}
 
 	private static void Enqueue(Action action, int frames = 0)

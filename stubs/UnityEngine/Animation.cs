@@ -12,7 +12,7 @@ namespace UnityEngine
 		public bool isInitialized { get { return true; } }
 		public float speed { get; set; } = 1f;
 
-		public static int StringToHash(string name)
+		public static int StringToHash(string name) // stand-in only
 		{
 			return (int)(Texture2D.Crc32(Encoding.UTF8.GetBytes(name), 0xFFFFFFFF, 0) ^ 0xFFFFFFFF);
 		}
@@ -59,13 +59,13 @@ namespace UnityEngine
 		bool hasPath;
 
 		public float speed { get; set; } = 3.5f;
-		public float stoppingDistance { get; set; }
-		public Vector3 destination { get; private set; }
-		public Vector3 velocity { get; private set; }
-		public float remainingDistance { get; private set; }
-		public bool isStopped { get; private set; } // stand-in only
+		public float stoppingDistance { get; set; } // stand-in only
+		public Vector3 destination { get; private set; } // stand-in only
+		public Vector3 velocity { get; private set; } // stand-in only
+		public float remainingDistance { get; private set; } // stand-in only
+		bool isStopped;
 		public NavMeshPathStatus pathStatus { get { return NavMeshPathStatus.PathComplete; } }
-		public bool isOnNavMesh { get { return true; } }
+		public bool isOnNavMesh { get { return true; } } // stand-in only
 
 		public bool SetDestination(Vector3 target)
 		{

@@ -132,7 +132,7 @@ namespace UnityEngine
 
 	public class Shader : Object
 	{
-		public static Shader Find(string name)
+		public static Shader Find(string name) // stand-in only
 		{
 			return new Shader { name = name };
 		}
@@ -146,13 +146,13 @@ namespace UnityEngine
 
 		public Material() : this(Shader.Find("Standard")) { } // stand-in only
 
-		public Material(Shader shader)
+		public Material(Shader shader) // stand-in only
 		{
 			this.shader = shader;
 			color = Color.white;
 		}
 
-		public Material(Material source)
+		public Material(Material source) // stand-in only
 		{
 			name = source.name;
 			shader = source.shader;
@@ -212,13 +212,13 @@ namespace UnityEngine
 
 	public class Font : Object
 	{
-		public Font() { }
-		public Font(string name) { this.name = name; }
+		public Font() { } // stand-in only
+		public Font(string name) { this.name = name; } // stand-in only
 	}
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
+		public Texture2D texture { get; private set; } // stand-in only
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) // stand-in only
 		{

@@ -24,12 +24,6 @@ namespace UnityEngine
 			set { shared = value; own = null; }
 		}
 
-		public Material sharedMaterial
-		{
-			get { return shared.Length > 0 ? shared[0] : null; }
-			set { sharedMaterials = new[] { value }; }
-		}
-
 		// Like Unity, the first use of material/materials gives this renderer its own copies.
 		public Material[] materials
 		{
@@ -60,7 +54,14 @@ namespace UnityEngine
 				}
 				return materials[0];
 			}
-			set { materials = new[] { value }; }
+			set
+			{
+				if (shared.Length == 0)
+				{
+					shared = new Material[1];
+				}
+				materials[0] = value;
+			}
 		}
 
 		public Bounds bounds { get { return Collider.WorldBox(transform, Vector3.zero, Vector3.one); } }

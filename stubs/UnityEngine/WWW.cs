@@ -12,6 +12,7 @@ namespace UnityEngine
 		volatile bool done;
 		byte[] data = new byte[0];
 		string failure;
+		readonly string url;
 
 		public WWW(string url)
 		{
@@ -19,7 +20,6 @@ namespace UnityEngine
 			new Thread(Get) { IsBackground = true }.Start();
 		}
 
-		public string url { get; private set; }
 		public bool isDone { get { return done; } }
 		public string error { get { return done ? failure : null; } }
 		public byte[] bytes { get { return done ? data : new byte[0]; } }
