@@ -69,6 +69,7 @@ public static class LevelScenes
 	{
 		GameObject g = Obj(name, null, new Vector3(0.5f, 0.5f, 0f));
 		g.AddComponent<GUIText>();
+		g.AddComponent<TextFade>();
 		g.SetActive(false);
 		return g;
 	}
@@ -95,6 +96,7 @@ public static class LevelScenes
 		Resources.Register("Hostage", Hostage());
 		Resources.Register("WalkieTalkie", WalkieTalkiePrefab());
 		Resources.Register("SlowMotionCamera", SlowMotionCameraPrefab());
+		Resources.Register("m", Art.Mat("m")); // LightBulbs.Draw
 		// The player prefab holds these (PlayerPrefab); they are registered under their names too.
 		NetworkSWAT swat = fpsPUN.GetComponent<NetworkSWAT>();
 		FPSPlayer fps = fpsPUN.GetComponentInChildren<FPSPlayer>();
@@ -222,6 +224,11 @@ public static class LevelScenes
 		GameObject fog = Obj("VolumeFog", null, new Vector3(0f, 1f, 0f));
 		Mesh(fog, "VolumeFog");
 		fog.AddComponent<VolumeFog>();
+		// The level makers' tool (F2 lists the meshes no camera ray reached), switched off.
+		GameObject check = Obj("VisibilityCheck", null, new Vector3(0f, 2f, 0f));
+		check.AddComponent<Camera>();
+		check.AddComponent<VisibilityCheck>();
+		check.SetActive(false);
 
 		Transform hostageSpawns = Obj("Hostage Spawn Points", null, Vector3.zero).transform;
 		Obj("HostageSpawn0", hostageSpawns, new Vector3(-6f, 0f, 6f));
@@ -352,4 +359,14 @@ public static class LevelScenes
 	}
 
 	#endregion
+}
+
+// Plays the part of a level text's fade animation: shown, it hides itself after the wait, stay and fade-out times.
+public class TextFade : MonoBehaviour
+{
+	float end;
+
+	void OnEnable() { end = Time.time + Constants.MoneyTransferWaitTimeout + Constants.MoneyTransferStayTimeout + Constants.MoneyTransferFadeoutTimeout; }
+
+	void Update() { if (Time.time >= end) gameObject.SetActive(false); }
 }

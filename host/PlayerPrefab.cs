@@ -6,7 +6,7 @@ using UnityEngine;
 // destroys the rest, so both builds carry both.
 public static class PlayerPrefab
 {
-	public const int RemotePlayerLayer = 11, IgnoreRaycastLayer = 2;
+	public const int PlayerLayer = 11, IgnoreRaycastLayer = 2;
 	public const int KnifeIndex = 15;
 	public static readonly string[] BodyParts = { "BodyPartHead", "mixamorig:Spine1", "mixamorig:Hips" };
 	static readonly Vector3[] BodyPartPositions = { new Vector3(0f, 1.65f, 0f), new Vector3(0f, 1.25f, 0f), new Vector3(0f, 0.5f, 0f) };
@@ -49,8 +49,8 @@ public static class PlayerPrefab
 
 	static void BuildLocal(GameObject fps, NetworkSWAT swat)
 	{
-		// Default layer: FPSPlayer makes layer 8 ignore the triggers' layer 2 (repair areas).
-		GameObject player = Obj("Player", fps.transform, new Vector3(0f, 1f, 0f));
+		// The Realistic FPS player layer 11, which the flags and the hostage take (as the SWAT hit zones).
+		GameObject player = Obj("Player", fps.transform, new Vector3(0f, 1f, 0f), PlayerLayer);
 		player.tag = Strings.TagPlayer;
 		CapsuleCollider capsule = player.AddComponent<CapsuleCollider>();
 		capsule.radius = 0.4f;
@@ -169,7 +169,23 @@ public static class PlayerPrefab
 			w.range = 2.5f;
 			w.meleeSwingDelay = index == KnifeIndex ? 0.5f : 0f;
 		}
+		else
+		{
+			w.shellPrefab = shell ?? (shell = Shell());
+			w.shellEjectPosition = Obj("ShellEjectPosition", g.transform, new Vector3(0.05f, 0f, 0.1f)).transform;
+		}
 		g.SetActive(false);
+		return g;
+	}
+
+	static GameObject shell;
+
+	// The case a gun throws out on each shot.
+	static GameObject Shell()
+	{
+		GameObject g = Engine.Prefab("Shell");
+		g.AddComponent<MeshRenderer>().material = Art.Mat("shell");
+		g.AddComponent<ShellEjection>().shellSounds = new AudioClip[] { Art.Clip("shellSounds0"), Art.Clip("shellSounds1") };
 		return g;
 	}
 
@@ -202,10 +218,11 @@ public static class PlayerPrefab
 			m.materials = new Material[] { Art.Mat("meshRenderers" + i), Art.Mat("flag") };
 			swat.meshRenderers[i] = m;
 		}
+		body.AddComponent<LightBulbs>().affectedObjects = System.Array.ConvertAll(swat.meshRenderers, m => m.gameObject);
 
 		// Hit zones; WeaponBehavior passes the name as limb and hit area.
 		for (int i = 0; i < BodyParts.Length; i++)
-			Obj(BodyParts[i], body.transform, BodyPartPositions[i], RemotePlayerLayer).AddComponent<BoxCollider>().size = BodyPartSizes[i];
+			Obj(BodyParts[i], body.transform, BodyPartPositions[i], PlayerLayer).AddComponent<BoxCollider>().size = BodyPartSizes[i];
 
 		swat.weapon = Obj("Weapon", body.transform, new Vector3(0.2f, 1.3f, 0.3f)).transform;
 		Obj("Flash", swat.weapon, new Vector3(0f, 0f, 0.6f)).AddComponent<MeshRenderer>().material = Art.Mat("flash");
@@ -221,6 +238,7 @@ public static class PlayerPrefab
 
 		GameObject blood = Engine.Prefab("SwatBlood");
 		blood.AddComponent<ParticleSystem>();
+		blood.AddComponent<ShurikenAutoDestruct>();
 		swat.blood = blood;
 		swat.deathPrefab = Ragdoll();
 	}

@@ -8,12 +8,14 @@ static class Program
 	{
 		string data = "save";
 		int seed = 1;
-		for (int i = 0; i + 1 < args.Length; i += 2)
+		bool offline = false;
+		for (int i = 0; i < args.Length; i++)
 		{
-			if (args[i] == "--data") data = args[i + 1];
-			else if (args[i] == "--seed") seed = int.Parse(args[i + 1]);
+			if (args[i] == "--data") data = args[++i];
+			else if (args[i] == "--seed") seed = int.Parse(args[++i]);
+			else if (args[i] == "--offline") offline = true;
 		}
-		var session = new Session(Path.GetFullPath(data), seed);
+		var session = new Session(Path.GetFullPath(data), seed) { Offline = offline };
 		string line;
 		while (!session.Ended && (line = Console.ReadLine()) != null)
 		{

@@ -57,6 +57,12 @@ public static class Scenes
 		intro.clips = new[] { Art.Clip("clips0"), Art.Clip("clips1"), Art.Clip("clips2") };
 		intro.logo = Art.Tex("logo");
 		intro.music = Sound("music", root, true);
+		root.transform.Find("Zombie").gameObject.AddComponent<AnimEvents>().scream = Art.Clip("scream");
+		// The game's services: ScreenshotManager keeps their object for the whole run.
+		var services = Obj("Services");
+		services.AddComponent<ScreenshotManager>();
+		services.AddComponent<Mivalix.GameConsole>().isConsoleEnabled = true;
+		services.AddComponent<FPSDisplay>();
 	}
 
 	static void Menu()

@@ -18,9 +18,12 @@ public class Session
 	static Session current;
 	static readonly Action<string> onLog = s => current.log.Add(s);
 	readonly List<string> log = new List<string>();
+	int sentShown;
 	string shown;
 
 	public bool Ended { get; private set; }
+	/// <summary>--offline: the Photon cloud cannot be reached, every connect fails.</summary>
+	public bool Offline;
 
 	public Session(string dataDir, int seed)
 	{
@@ -64,6 +67,12 @@ public class Session
 			if (c.Clickable) sb.Append("[" + c.Kind + (c.Enabled ? "" : "-disabled") + "] " + text + on + "\n");
 			else if (text.Trim() != "") sb.Append(c.Kind + ": " + text + "\n");
 		}
+		foreach (var t in Object.FindObjectsOfType<GUIText>()) if (t.enabled && t.text != "") sb.Append("GUIText: " + t.text.Replace("\n", " ") + "\n");
+		foreach (var t in Object.FindObjectsOfType<TextMesh>()) if (t.text != "") sb.Append("TextMesh: " + t.text.Replace("\n", " ") + "\n");
+		foreach (var r in Object.FindObjectsOfType<SpriteRenderer>()) if (r.sprite != null) sb.Append("Sprite: " + r.sprite.name + "\n");
+		var buttons = Object.FindObjectsOfType<EasyButton>().Where(b => b.enable).Select(b => b.name).ToArray();
+		if (buttons.Length > 0) sb.Append("Buttons: " + string.Join(" ", buttons) + "\n");
+		if (FPSPlayer.me != null) { var p = FPSPlayer.me.transform.position; sb.Append(string.Format(Inv, "Player at {0:F1} {1:F1}\n", p.x, p.z)); }
 		return sb.ToString();
 	}
 
@@ -74,6 +83,7 @@ public class Session
 		string cmd = sp < 0 ? line : line.Substring(0, sp), arg = sp < 0 ? "" : line.Substring(sp + 1).Trim();
 		string note = null;
 		bool always = cmd == "screen";
+		if (Offline) PhotonNetwork.FailNextConnect = true;
 		try
 		{
 			note = Run(cmd, arg);
@@ -109,14 +119,15 @@ public class Session
 			case "type": GUI.PostText(arg); return Frames(2);
 			case "slide": GUI.PostSlider(F(a[0])); return Frames(2);
 			case "key": Input.PressKey(arg); return Frames(3);
-			case "press": Find(arg).GetComponent<EasyButton>().Press(); return Frames(2);
+			case "press": { var b = Find(arg).GetComponent<EasyButton>(); bool on = b.enable; b.Press(); Frames(2); return on ? null : arg + " is disabled"; }
 			case "release": Find(arg).GetComponent<EasyButton>().Release(); return Frames(2);
 			case "move": Find("MoveJoystick").GetComponent<EasyJoystick>().JoystickAxis = new Vector2(F(a[0]), F(a[1])); return Frames(1);
 			case "aim": return Aim(arg);
 			case "goto": return Goto(arg);
-			case "join": PhotonNetwork.SimulateJoin(arg); return Frames(2);
+			case "join": return PhotonNetwork.inRoom ? JoinRoom(arg) : CreateRoom(a);
 			case "leave": PhotonNetwork.SimulateLeave(arg); return Frames(2);
 			case "remote": return Remote(a);
+			case "sent": return Sent(arg);
 			case "pause":
 				Engine.Broadcast("OnApplicationFocus", false);
 				Engine.Broadcast("OnApplicationPause", true);
@@ -176,6 +187,7 @@ public class Session
 
 	static Transform Target(string name)
 	{
+		if (name == "zombie head") return Target("zombie").Find("BodyPartHead");
 		if (name != "zombie") return Find(name).transform;
 		var p = Player().transform.position;
 		var z = Object.FindObjectsOfType<NetworkZombie>().OrderBy(n => (n.transform.position - p).sqrMagnitude).FirstOrDefault();
@@ -217,19 +229,62 @@ public class Session
 		return Frames(2);
 	}
 
-	// remote NAME RPC ARGS: the RPC goes to NAME's avatar when it has that method, else to NetworkManager.
+	// In a room the remote player, once the callback is out, spawns its avatar at a spawn point as its own client would.
+	static string JoinRoom(string name)
+	{
+		var p = PhotonNetwork.SimulateJoin(name);
+		Frames(1);
+		var spawns = GameObject.Find("Player Spawn Points");
+		if (spawns != null)
+		{
+			var s = spawns.transform.GetChild(p.ID % spawns.transform.childCount);
+			PhotonNetwork.SimulateInstantiate(p, "FpsPUN", s.position, s.rotation);
+			PhotonNetwork.SimulateInstantiate(p, "WalkieTalkie", Vector3.zero, Quaternion.identity);
+		}
+		return Frames(1);
+	}
+
+	// join NAME [WAVE] outside a room: NAME creates a room named NAME in the current lobby, with the properties the
+	// menu's first Create row sets and made visible as its ToggleRoom does; WAVE is the wave its game has reached.
+	static string CreateRoom(string[] a)
+	{
+		var menu = MenuManager.me;
+		bool survival = menu.gameMode == GameMode.Survival;
+		var props = new ExitGames.Client.Photon.Hashtable { { "full", 0 }, { "level", survival ? 0 : menu.levelTextures.Length - 1 } };
+		if (survival) props.Add("wave", a.Length > 1 ? int.Parse(a[1]) : 1);
+		PhotonNetwork.SimulateCreateRoom(a[0], a[0], new RoomOptions { cleanupCacheOnLeave = false, customRoomProperties = props,
+			maxPlayers = (byte)(survival ? 4 : 12), customRoomPropertiesForLobby = new[] { "level", "wave" } }, PhotonNetwork.lobby);
+		return Frames(2);
+	}
+
+	// RPCs the game sends to a view's owner: from NAME they reach this client's own objects (its avatar, its zombies).
+	static readonly string[] ToOwner = { "ReceiveDamageFromPlayerRPC", "Reaction", "TakeDamage" };
+
+	// sent [RPC]: the RPCs this client sent to remote players since the last `sent` (only that RPC if named).
+	string Sent(string method)
+	{
+		var l = PhotonNetwork.SentRPCs.Skip(sentShown).Where(r => method == "" || r.method == method).Select(r => "sent: " + r);
+		sentShown = PhotonNetwork.SentRPCs.Count;
+		return string.Join("\n", l.ToArray());
+	}
+
+	// remote NAME RPC ARGS: the RPC goes to NAME's avatar when it has that method (a ToOwner one to this client's
+	// object that has it), else to NetworkManager. An argument x,y,z is a Vector3.
 	string Remote(string[] a)
 	{
 		var from = PhotonNetwork.playerList.FirstOrDefault(p => p.name == a[0]);
 		if (from == null) return "no player " + a[0];
-		var view = Object.FindObjectsOfType<PhotonView>().FirstOrDefault(v => v.ownerId == from.ID
+		int owner = ToOwner.Contains(a[1]) ? PhotonNetwork.player.ID : from.ID;
+		var view = Object.FindObjectsOfType<PhotonView>().FirstOrDefault(v => v.ownerId == owner
 			&& v.GetComponents<MonoBehaviour>().Any(m => m.GetType().GetMethod(a[1], All & ~BindingFlags.DeclaredOnly) != null))
 			?? NetworkManager.me.GetComponent<PhotonView>();
 		var args = a.Skip(2).Select(s =>
 		{
 			int i;
 			float f;
-			if (int.TryParse(s, NumberStyles.Integer, Inv, out i)) return (object)i;
+			var v3 = s.Split(',');
+			if (v3.Length == 3) return (object)new Vector3(F(v3[0]), F(v3[1]), F(v3[2]));
+			if (int.TryParse(s, NumberStyles.Integer, Inv, out i)) return i;
 			if (float.TryParse(s, NumberStyles.Float, Inv, out f)) return f;
 			return s;
 		}).ToArray();

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 // The zombie prefabs of Strings.ZombiePrefabNames (boss: ZombieBossPrefabNames), with the field
-// values their inspectors would hold. A boss is half as large again, slower and hits harder.
+// values their inspectors would hold. A boss is half as large again, slower and hits harder. The head
+// collider sits above the body's, so a shot at the head hits it first.
 public static class ZombiePrefabs
 {
 	public static GameObject Build(string name, bool boss)
@@ -12,12 +13,13 @@ public static class ZombiePrefabs
 		g.AddComponent<PhotonView>();
 		g.AddComponent<Animator>();
 		g.AddComponent<AudioSource>();
+		g.AddComponent<AnimEvents>().scream = Art.Clip("scream");
 		g.AddComponent<NavMeshAgent>().speed = boss ? 2.5f : 3f;
 
 		CapsuleCollider body = g.AddComponent<CapsuleCollider>();
-		body.center = new Vector3(0f, 0.9f * size, 0f);
+		body.center = new Vector3(0f, 0.75f * size, 0f);
 		body.radius = 0.4f * size;
-		body.height = 1.8f * size;
+		body.height = 1.5f * size;
 
 		GameObject head = new GameObject("BodyPartHead");
 		head.transform.parent = g.transform;
@@ -38,6 +40,7 @@ public static class ZombiePrefabs
 	{
 		GameObject g = Engine.Prefab("ZombieBlood");
 		g.AddComponent<ParticleSystem>();
+		g.AddComponent<ShurikenAutoDestruct>();
 		return g;
 	}
 }

@@ -67,7 +67,7 @@ public class InputControl : MonoBehaviour
 		LevelManager lm = LevelManager.instance;
 		float x = 0f;
 		float y = 0f;
-		if (moveJoystick != null)
+		if (moveJoystick != null && moveJoystick.enable)
 		{
 			x = moveJoystick.JoystickAxis.x;
 			y = moveJoystick.JoystickAxis.y;

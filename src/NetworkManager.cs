@@ -72,6 +72,13 @@ public class NetworkManager : Photon.MonoBehaviour
 			CallRPCAll("SwitchMaster", LevelManager.instance.master, newMaster);
 	}
 
+	void OnPhotonPlayerDisconnected(PhotonPlayer player)
+	{
+		// When the synced master leaves, Photon's master client takes the role over.
+		if (player.ID == LevelManager.instance.master && PhotonNetwork.isMasterClient && PlayerManager.AmINewMaster(PhotonNetwork.player.ID))
+			CallRPCAll("SwitchMaster", player.ID, PhotonNetwork.player.ID);
+	}
+
 	#region RPC RECEIVERS
 
 	[PunRPC]

@@ -25,6 +25,8 @@ public class WeaponBehavior : MonoBehaviour
 	public bool showAimingCrosshair = true;
 	public float meleeSwingDelay;
 	public LayerMask bulletMask;
+	public GameObject shellPrefab;
+	public Transform shellEjectPosition;
 
 	public int bulletsPerClip = 30;
 	public int bulletsLeft;
@@ -177,6 +179,8 @@ public class WeaponBehavior : MonoBehaviour
 	{
 		shooting = true;
 		PlaySound(fireSnd);
+		if (shellPrefab != null)
+			((GameObject)Instantiate(shellPrefab, shellEjectPosition.position, shellEjectPosition.rotation)).GetComponent<ShellEjection>().gunObj = gameObject;
 
 		Transform cam = Camera.main.transform;
 		Vector3 origin = cam.position;

@@ -20,7 +20,7 @@ public class SentRPC
 
 	public override string ToString()
 	{
-		return viewID + " " + method + " -> " + target + " (" + string.Join(", ", Array.ConvertAll(args, a => a == null ? "null" : a.ToString())) + ")";
+		return viewID + " " + method + " -> " + target + " (" + string.Join(", ", Array.ConvertAll(args, a => a == null ? "null" : a is Array ? a.GetType().GetElementType().Name + "[" + ((Array)a).Length + "]" : a.ToString())) + ")";
 	}
 }
 
@@ -33,7 +33,7 @@ public static class PhotonNetwork
 	private static readonly List<KeyValuePair<GameObject, int>> instantiated = new List<KeyValuePair<GameObject, int>>();
 	private static readonly Dictionary<int, int> lastViewSubId = new Dictionary<int, int>();
 	private static PhotonHandler handler;
-	private static bool connecting;
+	private static bool connecting, listUpdateDue;
 	private static float serializeTimer;
 
 	public static PhotonPlayer player { get; private set; }
@@ -101,9 +101,10 @@ public static class PhotonNetwork
 		return true;
 	}
 
+	/// <summary>As on Photon, full and closed rooms are listed too; hidden ones are not.</summary>
 	public static RoomInfo[] GetRoomList()
 	{
-		return rooms.FindAll(r => r.lobbyName == lobby.Name && r.Listed).ConvertAll(r => r.ToLobbyInfo()).ToArray();
+		return rooms.FindAll(r => r.lobbyName == lobby.Name && r.visible).ConvertAll(r => r.ToLobbyInfo()).ToArray();
 	}
 
 	/// <summary>A default (or null) lobby means the lobby the client is in, as on the Photon server.</summary>
@@ -218,14 +219,16 @@ public static class PhotonNetwork
 		{
 			PhotonPlayer p = r.players.Find(x => !x.isLocal && x.name == name);
 			if (p == null) continue;
-			bool masterSwitched = RemovePlayer(r, p);
 			if (r != room)
 			{
+				RemovePlayer(r, p);
 				ListChanged();
 				return;
 			}
+			// As in PUN, the player leaves the room's list when the leave event is dispatched, with the callback.
 			Enqueue(() =>
 			{
+				bool masterSwitched = RemovePlayer(r, p);
 				if (room != r) return;
 				if (r.cleanupCacheOnLeave) DestroyPlayerObjects(p.ID);
 				if (masterSwitched) Send("OnMasterClientSwitched", PhotonPlayer.Find(r.masterClientId));
@@ -275,7 +278,7 @@ public static class PhotonNetwork
 		SentRPCs.Clear();
 		player = new PhotonPlayer(true, -1, string.Empty);
 		room = null;
-		connected = connecting = insideLobby = FailNextConnect = false;
+		connected = connecting = insideLobby = listUpdateDue = FailNextConnect = false;
 		isMessageQueueRunning = true;
 		lobby = TypedLobby.Default;
 		sendRate = 20;
@@ -293,9 +296,12 @@ public static class PhotonNetwork
 		Send("OnReceivedRoomListUpdate");
 	}
 
+	/// <summary>The cloud sends lobby list changes in batches (here every half second), so a client may list a room that just changed.</summary>
 	private static void ListChanged()
 	{
-		if (insideLobby) Enqueue(() => { if (insideLobby) Send("OnReceivedRoomListUpdate"); });
+		if (!insideLobby || listUpdateDue) return;
+		listUpdateDue = true;
+		Enqueue(() => { listUpdateDue = false; if (insideLobby) Send("OnReceivedRoomListUpdate"); }, 30);
 	}
 
 	private static void Enter(Room r)
@@ -376,9 +382,10 @@ public static class PhotonNetwork
 			Action action;
 			lock (queue)
 			{
-				if (queue.Count == 0 || queue[0].Key > Time.frameCount) return;
-				action = queue[0].Value;
-				queue.RemoveAt(0);
+				int i = queue.FindIndex(e => e.Key <= Time.frameCount);
+				if (i < 0) return;
+				action = queue[i].Value;
+				queue.RemoveAt(i);
 			}
 			try { action(); }
 			catch (Exception e) { Debug.LogError(e.InnerException ?? e); }

@@ -169,8 +169,6 @@ public class Room : RoomInfo
 		}
 	}
 
-	internal bool Listed { get { return visible && open && (maxPlayers == 0 || playerCount < maxPlayers); } }
-
 	internal RoomInfo ToLobbyInfo()
 	{
 		RoomInfo info = new RoomInfo { name = name };

@@ -1,6 +1,7 @@
 // Stand-in for Prime31's Etcetera plug-in (Android local notifications and the review prompt): notifications are kept in a list and delivered on request.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Prime31
 {
@@ -32,25 +33,30 @@ namespace Prime31
 		// stand-in only
 		public static IList<AndroidNotificationConfiguration> Scheduled { get { return s_Scheduled.AsReadOnly(); } }
 
-		// stand-in only
-		public static void Reset() { s_Scheduled.Clear(); s_NextId = 1; }
-
-		// stand-in only: every scheduled notification counts as received
+		// stand-in only: the soonest scheduled notification is received (the player taps it)
 		public static void DeliverDueNotifications()
 		{
-			foreach (AndroidNotificationConfiguration n in s_Scheduled) n.received = true;
+			AndroidNotificationConfiguration next = s_Scheduled.Where(n => !n.received).OrderBy(n => n.secondsFromNow).FirstOrDefault();
+			if (next == null) return;
+			next.received = true;
+			UnityEngine.Engine.Log("Notification delivered: " + next.extraData);
 		}
 
 		public static int scheduleNotification(AndroidNotificationConfiguration config)
 		{
 			config.requestCode = s_NextId++;
 			s_Scheduled.Add(config);
+			UnityEngine.Engine.Log("Notification scheduled in " + config.secondsFromNow + " s: " + config.extraData);
 			return config.requestCode;
 		}
 
 		public static void cancelNotification(int notificationId)
 		{
-			s_Scheduled.RemoveAll(n => n.requestCode == notificationId);
+			foreach (AndroidNotificationConfiguration n in s_Scheduled.FindAll(n => n.requestCode == notificationId))
+			{
+				s_Scheduled.Remove(n);
+				UnityEngine.Engine.Log("Notification cancelled: " + n.extraData);
+			}
 		}
 
 		public static void checkForNotifications()

@@ -107,6 +107,8 @@ namespace UnityEngine
 
 		public static string[] devices { get { return new[] { "Microphone" }; } }
 
+		internal static void Reset() { recordings.Clear(); }
+
 		public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
 		{
 			AudioClip clip = AudioClip.Create("Microphone", lengthSec * frequency, 1, frequency, false);

@@ -42,6 +42,11 @@ namespace UnityEngine
 			Time.timeScale = 1;
 			Application.loadedLevelName = "";
 			Input.Reset();
+			AudioListener.pause = false;
+			AudioListener.volume = 1;
+			Physics.Reset();
+			GUI.Reset();
+			Microphone.Reset();
 		}
 
 		public static GameObject Prefab(string name)

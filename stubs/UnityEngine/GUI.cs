@@ -86,6 +86,17 @@ namespace UnityEngine
 			return first != null ? first.Key : second != null ? second.Key : null;
 		}
 
+		internal static void Reset()
+		{
+			s_Last = new List<GUIControl>();
+			s_TexAt.Clear();
+			s_Click = s_Text = s_TextKey = s_SliderKey = s_Focus = null;
+			s_Tap = null;
+			s_Slider = null;
+			s_Default = null;
+			LastClickHit = false;
+		}
+
 		internal static void BeginPass()
 		{
 			s_Now = new List<GUIControl>();

@@ -167,6 +167,12 @@ namespace UnityEngine
 			ignored[layer2, layer1] = ignore;
 		}
 
+		internal static void Reset()
+		{
+			Array.Clear(ignored, 0, ignored.Length);
+			touching.Clear();
+		}
+
 		public static bool GetIgnoreLayerCollision(int layer1, int layer2) // stand-in only
 		{
 			return ignored[layer1, layer2];
