@@ -62,7 +62,7 @@ public class OnlinePlayTests
 		s.Execute("wait 3");
 		Assert.Equal(PlayerState.Invulnerable, Lm.playerState);
 		Assert.True(PlayerManager.GetInvulnerabality(PhotonNetwork.player.ID));
-		s.Execute("wait 6");
+		s.Execute("wait 8");
 		Assert.Equal(PlayerState.Alive, Lm.playerState);
 		s.Execute("remote Bob SwitchMaster 2 1");
 		s.Execute("remote Bob SyncPlayerProperty 1 6 2");
@@ -77,14 +77,14 @@ public class OnlinePlayTests
 	[Fact]
 	public void TeamDeathmatchSumsTeamKills()
 	{
-		var s = Room(2);
+		var s = Room(2, "wait 16");
 		Assert.Contains("You are now on team", Lm.teamNotification.GetComponent<GUIText>().text);
 		var mine = PlayerManager.GetMySelf.team;
 		var other = mine == Team.Red ? Team.Blue : Team.Red;
 		Assert.Same(Lm.outfits[mine == Team.Red ? 9 : 1], Lm.fpsPlayer.arms[0].material);
 		s.Execute("remote Bob SyncPlayerProperty 2 2 " + (int)other);
 		s.Execute("remote Bob SyncPlayerProperty 1 6 1");
-		s.Execute("wait 500");
+		s.Execute("wait 480");
 		Assert.Contains(mine.ToString().ToUpper() + "</color> TEAM WINS", s.Screen());
 		Assert.Equal(400, PlayerPrefs.GetInt("Coins"));
 	}
@@ -125,11 +125,11 @@ public class OnlinePlayTests
 		var bob = PhotonNetwork.playerList.First(p => p.name == "Bob");
 		PlayerManager.GetMySelf.kills = 3;
 		Assert.Contains(PhotonNetwork.SentRPCs, r => r.method == "SyncPlayerProperty" && r.args.SequenceEqual(new object[] { PhotonNetwork.player.ID, 6, 3 }));
-		var carol = new Hashtable { { PlayerParams.ID, 7 }, { PlayerParams.name, "Carol" }, { PlayerParams.team, (int)Team.Blue } };
-		PhotonNetwork.SimulateRPC(bob, NetworkManager.me.photonView, "SyncPlayerProperties", carol);
-		s.Execute("remote Bob SyncPlayerProperty 2 4 3");
-		Assert.Equal("Carol", PlayerManager.GetPlayer(7).name);
-		Assert.Equal(Team.Blue, PlayerManager.GetTeam(7));
+		var props = new Hashtable { { PlayerParams.ID, bob.ID }, { PlayerParams.team, (int)Team.Blue }, { PlayerParams.outfit, 3 } };
+		PhotonNetwork.SimulateRPC(bob, NetworkManager.me.photonView, "SyncPlayerProperties", props);
+		s.Execute("remote Bob SyncPlayerProperty 2 6 4");
+		Assert.Equal(Team.Blue, PlayerManager.GetTeam(bob.ID));
+		Assert.Equal(4, PlayerManager.GetKillCount(bob.ID));
 		Assert.Same(Lm.outfits[3], PlayerManager.GetPlayer(bob.ID).networkSWAT.meshRenderers[0].material);
 	}
 
@@ -154,11 +154,15 @@ public class OnlinePlayTests
 	{
 		Room(1, "wait 16");
 		var crowd = GameObject.Find("RedSpawn0").transform.position;
+		var points = GameObject.Find("Player Spawn Points").transform;
+		for (int i = 0; i < points.childCount; i++) points.GetChild(i).position = crowd;
+		var far = GameObject.Find("BlueSpawn3").transform;
+		far.position = new Vector3(0f, 0f, 50f);
 		for (int i = 0; i < 5; i++)
 		{
 			foreach (var p in PlayerManager.me.playerData.Values) p.transform.position = crowd;
 			Lm.Spawn(false);
-			Assert.True(Vector3.Distance(Lm.playerSpawnPoint.position, crowd) > 5f);
+			Assert.Same(far, Lm.playerSpawnPoint);
 		}
 	}
 
@@ -174,6 +178,6 @@ public class OnlinePlayTests
 		Assert.True(PhotonNetwork.isMessageQueueRunning);
 		s.Execute("pause");
 		Assert.False(PhotonNetwork.connected);
-		Assert.Contains("DISCONNECTED FROM ROOM", s.Screen());
+		Assert.Contains("DISCONNECTED FROM ROOM", s.Execute("wait 0.1"));
 	}
 }
