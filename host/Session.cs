@@ -88,10 +88,6 @@ public class Session
 		{
 			note = Run(cmd, arg);
 		}
-		catch (NotImplementedException)
-		{
-			note = cmd + ": not available yet";
-		}
 		catch (Exception e)
 		{
 			note = cmd + ": " + e.GetType().Name + ": " + e.Message;

@@ -90,15 +90,18 @@ namespace UnityEngine
 		float started = -1f;
 
 		public float startDelay { get; set; }
+		public float duration { get; set; } = 5f;
+		public float startLifetime { get; set; } = 5f;
 
-		// Alive from the first call for startDelay + 5 s of game time (no looping).
+		// Not looping: it emits for duration after startDelay and the last particles live
+		// startLifetime, timed from the first call.
 		public bool IsAlive()
 		{
 			if (started < 0f)
 			{
 				started = Time.time;
 			}
-			return Time.time - started < startDelay + 5f;
+			return Time.time - started < startDelay + duration + startLifetime;
 		}
 	}
 
