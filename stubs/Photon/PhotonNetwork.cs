@@ -66,9 +66,10 @@ public static class PhotonNetwork
 		Reset();
 	}
 
+	// The cloud is in this process, so a round trip takes no time.
 	public static int GetPing()
 	{
-		return 50;
+		return 0;
 	}
 
 	/// <summary>Connects on the next frame, then joins `lobby` (PUN's autoJoinLobby).</summary>
