@@ -22,7 +22,7 @@ public class Session
 	string shown;
 
 	public bool Ended { get; private set; }
-	/// <summary>--offline: the Photon cloud cannot be reached, every connect fails.</summary>
+	/// <summary>--offline: the Photon cloud cannot be reached, every connect fails; every ad fetch fails.</summary>
 	public bool Offline;
 
 	public Session(string dataDir, int seed)
@@ -32,6 +32,7 @@ public class Session
 		PhotonNetwork.Reset();
 		Directory.CreateDirectory(dataDir);
 		Application.persistentDataPath = Path.GetFullPath(dataDir);
+		Directory.SetCurrentDirectory(dataDir);
 		PlayerPrefs.Reload();
 		UnityEngine.Random.InitState(seed);
 		if (!registered)
@@ -83,7 +84,7 @@ public class Session
 		string cmd = sp < 0 ? line : line.Substring(0, sp), arg = sp < 0 ? "" : line.Substring(sp + 1).Trim();
 		string note = null;
 		bool always = cmd == "screen";
-		if (Offline) PhotonNetwork.FailNextConnect = true;
+		if (Offline) PhotonNetwork.FailNextConnect = Heyzap.HeyzapAds.Offline = true;
 		try
 		{
 			note = Run(cmd, arg);
@@ -118,6 +119,8 @@ public class Session
 			case "press": { var b = Find(arg).GetComponent<EasyButton>(); bool on = b.enable; b.Press(); Frames(2); return on ? null : arg + " is disabled"; }
 			case "release": Find(arg).GetComponent<EasyButton>().Release(); return Frames(2);
 			case "move": Find("MoveJoystick").GetComponent<EasyJoystick>().JoystickAxis = new Vector2(F(a[0]), F(a[1])); return Frames(1);
+			case "look": return Look(F(a[0]), F(a[1]));
+			case "drag": return Drag(F(a[0]), F(a[1]), F(a[2]), F(a[3]));
 			case "aim": return Aim(arg);
 			case "goto": return Goto(arg);
 			case "join": return PhotonNetwork.inRoom ? JoinRoom(arg) : CreateRoom(a);
@@ -166,6 +169,36 @@ public class Session
 			if (GUI.LastClickHit) return Frames(2);
 		}
 		return "nothing to click: " + what;
+	}
+
+	// The mouse axes move for one frame, as a finger or mouse moving would.
+	static string Look(float dx, float dy)
+	{
+		Input.SetAxis("Mouse X", dx);
+		Input.SetAxis("Mouse Y", dy);
+		Frames(1);
+		Input.SetAxis("Mouse X", 0);
+		Input.SetAxis("Mouse Y", 0);
+		return null;
+	}
+
+	// Button 0 goes down at grid cell (x1, y1), moves to (x2, y2) over 10 frames and comes up there.
+	static string Drag(float x1, float y1, float x2, float y2)
+	{
+		for (int i = 0; i <= 10; i++)
+		{
+			float t = i / 10f;
+			Input.SetMouse(Mouse(x1 + (x2 - x1) * t, y1 + (y2 - y1) * t), 0, true);
+			Engine.Frame();
+		}
+		Input.SetMouse(Mouse(x2, y2), 0, false);
+		return Frames(2);
+	}
+
+	// A grid cell as a mouse position (origin bottom left).
+	static Vector3 Mouse(float x, float y)
+	{
+		return new Vector3(x * UnityEngine.Screen.width / 40f, UnityEngine.Screen.height * (1 - y / 20f), 0);
 	}
 
 	static GameObject Find(string name)

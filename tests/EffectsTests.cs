@@ -23,6 +23,7 @@ public class EffectsTests
 		s.Execute("wait 1");
 		Assert.Contains("Screenshot captured by name S2.png", s.Execute("key Z"));
 		var png = File.ReadAllBytes(Directory.GetFiles(dir, "*S2.png").Single());
+		Assert.Single(Directory.GetDirectories(dir, "*Screenshots*"));
 		Assert.Equal(new byte[] { 0, 0, 7, 128, 0, 0, 4, 56 }, png.Skip(16).Take(8).ToArray());
 		Directory.Delete(dir, true);
 	}

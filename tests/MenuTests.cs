@@ -91,9 +91,13 @@ public class MenuTests : IDisposable
 	public void RewardAdGivesTwoHundredCoins()
 	{
 		Menu();
-		Run("click shopIcon", "click rightArrow", "tap 10 18");
+		Run("click shopIcon", "click rightArrow", "click EARN FREE ©200");
 		Assert.Contains("Label: ©200", s.Screen());
 		Assert.Equal(200, PlayerPrefs.GetInt("Coins"));
+		// Offline every ad fetch fails: the button is never offered.
+		s = new Session(dir, 1) { Offline = true };
+		Run("wait 1", "click shopIcon", "click rightArrow", "wait 2");
+		Assert.DoesNotContain("EARN FREE", s.Screen());
 	}
 
 	[Fact]
@@ -151,6 +155,14 @@ public class MenuTests : IDisposable
 		Assert.Contains("WE MISSED YOU! HERE IS   ©300", s.Screen());
 		Run("click OK", "pause", "resume");
 		Assert.Equal(300, PlayerPrefs.GetInt("Coins"));
+		// Notifications scheduled at quit wait for the next start, which reads the tapped one once.
+		Run("quit");
+		s = new Session(dir, 1);
+		Run("notify", "wait 1");
+		Assert.Contains("WE MISSED YOU! HERE IS   ©300", s.Screen());
+		s = new Session(dir, 1);
+		Run("wait 1");
+		Assert.Equal(600, PlayerPrefs.GetInt("Coins"));
 	}
 
 	[Fact]

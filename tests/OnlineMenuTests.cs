@@ -68,6 +68,19 @@ public class OnlineMenuTests : IDisposable
 		Assert.Equal("level0", Application.loadedLevelName);
 	}
 
+	// A drag on the level strip brings the last level's tile into reach; its Create row loads it.
+	[Fact]
+	public void DragScrollsTheLevelStrip()
+	{
+		var s = Lobby(0);
+		Assert.Contains("nothing to click", s.Execute("click levelTextures5"));
+		s.Execute("drag 35 17 35 6");
+		s.Execute("click levelTextures5");
+		s.Execute("click Create");
+		s.Execute("wait 3");
+		Assert.Equal("level4", Application.loadedLevelName);
+	}
+
 	[Fact]
 	public void ConnectionFailureAndLeavingModeSelection()
 	{

@@ -65,13 +65,17 @@ public class PlayerTests : IDisposable
 	}
 
 	[Fact]
-	public void MoveWalksWhereThePlayerFaces()
+	public void MoveWalksWhereThePlayerFacesAndLookTurns()
 	{
+		PlayerPrefs.SetFloat("Sensitivity", 4);
 		Play();
 		Vector3 from = Fps.transform.position, forward = Fps.transform.forward;
 		s.Execute("move 0 1");
 		s.Execute("wait 1");
 		Assert.InRange(Vector3.Dot(Fps.transform.position - from, forward), 3.8f, 4.2f);
+		// The saved sensitivity scales the mouse axis: 22.5 x 4 turns the player 90 degrees right.
+		s.Execute("look 22.5 0");
+		Assert.Equal(1f, Vector3.Dot(Fps.transform.forward, Quaternion.Euler(0, 90, 0) * forward), 3);
 		// The open shop hides the joystick.
 		s.Execute("press ShopButton");
 		var at = Fps.transform.position;

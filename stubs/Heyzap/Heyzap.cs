@@ -1,4 +1,4 @@
-// Stand-in for the Heyzap ads SDK: a fetched ad is "available" on the next frame; showing it reports its end (and the reward) on the next frame.
+// Stand-in for the Heyzap ads SDK: a fetched ad is "available" on the next frame (offline its fetch fails then); showing it reports its end (and the reward) on the next frame.
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +6,7 @@ namespace Heyzap
 {
 	public static class HeyzapAds
 	{
+		public static bool Offline; // stand-in only: the device is offline, every fetch fails
 		public static void Start(string publisherId, int options) { }
 		public static void ShowMediationTestSuite() { }
 	}
@@ -43,7 +44,12 @@ namespace Heyzap
 
 		internal void Fetch(string tag)
 		{
-			HeyzapPump.Later(() => { if (!available.Contains(tag)) available.Add(tag); Report("available", tag); });
+			HeyzapPump.Later(() =>
+			{
+				if (HeyzapAds.Offline) { Report("fetch_failed", tag); return; }
+				if (!available.Contains(tag)) available.Add(tag);
+				Report("available", tag);
+			});
 		}
 
 		internal bool IsAvailable(string tag) { return available.Contains(tag); }

@@ -1,6 +1,7 @@
-// Stand-in for Prime31's Etcetera plug-in (Android local notifications and the review prompt): notifications are kept in a list and delivered on request.
+// Stand-in for Prime31's Etcetera plug-in (Android local notifications and the review prompt): notifications are kept in notifications.txt in Application.persistentDataPath, as the phone keeps them while the app is closed, and delivered on request.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace Prime31
@@ -26,43 +27,68 @@ namespace Prime31
 
 	public static class EtceteraAndroid
 	{
-		static readonly List<AndroidNotificationConfiguration> s_Scheduled = new List<AndroidNotificationConfiguration>();
-		static int s_NextId = 1;
 		static string[] s_ReviewButtons = new string[0];
+		static string FilePath { get { return Path.Combine(UnityEngine.Application.persistentDataPath, "notifications.txt"); } }
 
 		// stand-in only
-		public static IList<AndroidNotificationConfiguration> Scheduled { get { return s_Scheduled.AsReadOnly(); } }
+		public static IList<AndroidNotificationConfiguration> Scheduled { get { return Load().AsReadOnly(); } }
+
+		// one line per notification: requestCode, secondsFromNow, received, title, subtitle, tickerText, extraData
+		static List<AndroidNotificationConfiguration> Load()
+		{
+			var list = new List<AndroidNotificationConfiguration>();
+			if (File.Exists(FilePath))
+				foreach (string line in File.ReadAllLines(FilePath))
+				{
+					string[] p = line.Split('\t');
+					list.Add(new AndroidNotificationConfiguration(long.Parse(p[1]), p[3], p[4], p[5]) { requestCode = int.Parse(p[0]), received = bool.Parse(p[2]), extraData = p[6] });
+				}
+			return list;
+		}
+
+		static void Save(List<AndroidNotificationConfiguration> list)
+		{
+			File.WriteAllLines(FilePath, list.Select(n => string.Join("\t", n.requestCode, n.secondsFromNow, n.received, n.title, n.subtitle, n.tickerText, n.extraData)));
+		}
 
 		// stand-in only: the soonest scheduled notification is received (the player taps it)
 		public static void DeliverDueNotifications()
 		{
-			AndroidNotificationConfiguration next = s_Scheduled.Where(n => !n.received).OrderBy(n => n.secondsFromNow).FirstOrDefault();
+			List<AndroidNotificationConfiguration> scheduled = Load();
+			AndroidNotificationConfiguration next = scheduled.Where(n => !n.received).OrderBy(n => n.secondsFromNow).FirstOrDefault();
 			if (next == null) return;
 			next.received = true;
+			Save(scheduled);
 			UnityEngine.Engine.Log("Notification delivered: " + next.extraData);
 		}
 
 		public static int scheduleNotification(AndroidNotificationConfiguration config)
 		{
-			config.requestCode = s_NextId++;
-			s_Scheduled.Add(config);
+			List<AndroidNotificationConfiguration> scheduled = Load();
+			config.requestCode = scheduled.Count == 0 ? 1 : scheduled.Max(n => n.requestCode) + 1;
+			scheduled.Add(config);
+			Save(scheduled);
 			UnityEngine.Engine.Log("Notification scheduled in " + config.secondsFromNow + " s: " + config.extraData);
 			return config.requestCode;
 		}
 
 		public static void cancelNotification(int notificationId)
 		{
-			foreach (AndroidNotificationConfiguration n in s_Scheduled.FindAll(n => n.requestCode == notificationId))
+			List<AndroidNotificationConfiguration> scheduled = Load();
+			foreach (AndroidNotificationConfiguration n in scheduled.FindAll(n => n.requestCode == notificationId))
 			{
-				s_Scheduled.Remove(n);
+				scheduled.Remove(n);
 				UnityEngine.Engine.Log("Notification cancelled: " + n.extraData);
 			}
+			Save(scheduled);
 		}
 
 		public static void checkForNotifications()
 		{
-			List<AndroidNotificationConfiguration> got = s_Scheduled.FindAll(n => n.received);
-			s_Scheduled.RemoveAll(n => n.received);
+			List<AndroidNotificationConfiguration> scheduled = Load();
+			List<AndroidNotificationConfiguration> got = scheduled.FindAll(n => n.received);
+			scheduled.RemoveAll(n => n.received);
+			Save(scheduled);
 			foreach (AndroidNotificationConfiguration n in got) EtceteraAndroidManager.Raise(n.extraData);
 		}
 

@@ -32,7 +32,7 @@ namespace UnityEngine
 		public static void CaptureScreenshot(string filename, int superSize)
 		{
 			int k = Math.Max(1, superSize);
-			var path = Path.Combine(persistentDataPath, filename);
+			var path = Path.GetFullPath(filename);
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			File.WriteAllBytes(path, new Texture2D(Screen.width * k, Screen.height * k).EncodeToPNG());
 		}

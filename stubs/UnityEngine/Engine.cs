@@ -264,9 +264,12 @@ namespace UnityEngine
 		{
 			if (buildDepth > 0) { if (!pending.Contains(c)) pending.Add(c); return; }
 			if (c.destroyed || c.gameObject.isAsset || !c.gameObject.activeInHierarchy) return;
-			if (!c.awoken) { c.awoken = true; Send(c, "Awake"); }
+			bool first = !c.awoken;
+			if (first) { c.awoken = true; Send(c, "Awake"); }
 			var b = c as Behaviour;
 			if (b != null && b.on && !b.onState && !b.destroyed && b.gameObject.activeInHierarchy) { b.onState = true; Send(b, "OnEnable"); }
+			// As Unity does, a script hears OnApplicationPause(false) once it has woken.
+			if (first && b != null && b.onState && !b.destroyed) Invoke(b, "OnApplicationPause", new object[] { false });
 		}
 
 		internal static void FlushPending()

@@ -55,7 +55,7 @@ namespace UnityEngine
 		// stand-in only: whether the last posted click or tap found a control
 		public static bool LastClickHit;
 
-		// stand-in only
+		// stand-in only: clicks the control whose text, trimmed, is the given text trimmed
 		public static void PostClick(string text) { s_Click = text; s_Tap = null; LastClickHit = false; }
 
 		// stand-in only: clicks at a screen pixel on the next pass; true when the last pass had an enabled control there
@@ -156,7 +156,7 @@ namespace UnityEngine
 		static bool Hit(GUIControl c)
 		{
 			if (c == null || !c.Enabled || !c.Clickable) return false;
-			if (s_Click != null ? c.Text != s_Click : s_Tap == null || !In(c.Rect, s_Tap.Value) || !In(c.Clip, s_Tap.Value)) return false;
+			if (s_Click != null ? c.Text.Trim() != s_Click.Trim() : s_Tap == null || !In(c.Rect, s_Tap.Value) || !In(c.Clip, s_Tap.Value)) return false;
 			s_Click = null;
 			s_Tap = null;
 			LastClickHit = true;
