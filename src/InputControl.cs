@@ -79,10 +79,12 @@ public class InputControl : MonoBehaviour
 		moveX = Mathf.Clamp(x, -1f, 1f);
 		moveY = Mathf.Clamp(y, -1f, 1f);
 
-		// The same rule as the fire buttons in UpdateButtons; it also drops a press whose button
-		// was disabled before it was released.
+		// The same rule as the fire buttons in UpdateButtons. A disabled button sends no
+		// On_ButtonUp, so a press is dropped when its button is disabled before it is released.
 		bool canFire = !lm.isPaused && !lm.shopManager.isShopOn && lm.levelState != LevelState.WarmUp &&
 			lm.levelState != LevelState.BetweenWaves && lm.playerState != PlayerState.Invulnerable;
+		if (!canFire)
+			primaryFireHeld = secondaryFireHeld = false;
 		fireHold = canFire && (primaryFireHeld || secondaryFireHeld || Input.GetKey(KeyCode.Space) || (joystickOn && Input.GetKey(jFire)));
 		reloadPress = reloadPending || Input.GetKeyDown(KeyCode.R) || (joystickOn && Input.GetKeyDown(jReload));
 		switchPress = switchPending || Input.GetKeyDown(KeyCode.Q) || (joystickOn && Input.GetKeyDown(jSwitch));

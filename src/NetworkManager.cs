@@ -141,6 +141,9 @@ public class NetworkManager : Photon.MonoBehaviour
 	void ScoreUpdate(float scoreAdd, int killAdd)
 	{
 		LevelManager.instance.ScoreUpdate(scoreAdd, killAdd);
+		// Online the zombie's owner sends the kill here; single player counts it in OnZombieDeath.
+		if (killAdd > 0 && LevelManager.instance is SurvivalManager)
+			SurvivalManager.me.IncrementKilledZombies();
 	}
 
 	[PunRPC]

@@ -12,6 +12,7 @@ public class NetworkZombie : Photon.MonoBehaviour
 	public float damage = 10f;
 	public float attackDistance = 2.5f;
 	public GameObject blood;
+	public GameObject deathPrefab;
 	public AudioClip attackClip;
 	public AudioClip deathClip;
 
@@ -196,7 +197,8 @@ public class NetworkZombie : Photon.MonoBehaviour
 		if (Time.time >= nextAttack)
 		{
 			nextAttack = Time.time + Constants.ZombieAttackTimeout;
-			barrier.DamageBarrier(Random.Range(Constants.ZombieBarrierDamageMin, Constants.ZombieBarrierDamageMax));
+			// A barrier takes the same damage as a player.
+			barrier.DamageBarrier(damage);
 		}
 	}
 
@@ -256,7 +258,7 @@ public class NetworkZombie : Photon.MonoBehaviour
 	/// <summary>
 	/// Called by the weapon of the player who hit the zombie, on that player's client.
 	/// </summary>
-	public void ApplyDamage(float damage, Vector3 point, Vector3 direction, int playerID, string hitAreaName)
+	public void ApplyDamage(float damage, Vector3 point, Vector3 direction, int force, int playerID, string hitAreaName)
 	{
 		if (isDead)
 			return;
@@ -265,13 +267,13 @@ public class NetworkZombie : Photon.MonoBehaviour
 		animator.SetTrigger(Strings.AnimParamReaction);
 
 		if (HasAuthority)
-			TakeDamage(damage, playerID);
+			TakeDamage(damage, playerID, hitAreaName, direction, force);
 		else
-			photonView.RPC("TakeDamage", photonView.owner, damage, playerID);
+			photonView.RPC("TakeDamage", photonView.owner, damage, playerID, hitAreaName, direction, force);
 	}
 
 	[PunRPC]
-	void TakeDamage(float damage, int playerID)
+	void TakeDamage(float damage, int playerID, string limb, Vector3 direction, int force)
 	{
 		if (isDead)
 			return;
@@ -283,10 +285,10 @@ public class NetworkZombie : Photon.MonoBehaviour
 		LevelManager.instance.AddScore(playerID, taken, killed);
 
 		if (killed)
-			Die();
+			Die(limb, direction, force);
 	}
 
-	void Die()
+	void Die(string limb, Vector3 direction, int force)
 	{
 		isDead = true;
 		LevelManager.PlayClipAtPoint(deathClip, transform.position);
@@ -295,9 +297,29 @@ public class NetworkZombie : Photon.MonoBehaviour
 			SurvivalManager.me.OnZombieDeath(transform.position);
 
 		if (LevelManager.instance.isSinglePlayer)
+		{
+			KillSelf(limb, direction, force);
 			Destroy(gameObject);
+		}
 		else
+		{
+			photonView.RPC("KillSelf", PhotonTargets.All, limb, direction, force);
 			PhotonNetwork.Destroy(gameObject);
+		}
+	}
+
+	/// <summary>
+	/// Every client leaves the death ragdoll where the zombie was, thrown by the killing shot.
+	/// </summary>
+	[PunRPC]
+	void KillSelf(string limb, Vector3 direction, int force)
+	{
+		CreateRagdoll ragdoll = ((GameObject)Instantiate(deathPrefab, transform.position, transform.rotation)).GetComponent<CreateRagdoll>();
+		ragdoll.targetCharacter = transform;
+		ragdoll.hitDirection = direction;
+		ragdoll.hitLimb = limb;
+		ragdoll.force = force;
+		ragdoll.Instantiate();
 	}
 
 	void InstantiateBlood(Vector3 point, Vector3 normal, bool isHeadshot)

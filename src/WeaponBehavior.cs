@@ -201,7 +201,7 @@ public class WeaponBehavior : MonoBehaviour
 				if (!zombiesHit.Contains(zombie))
 				{
 					zombiesHit.Add(zombie);
-					zombie.ApplyDamage(damage, hit.point, direction, PhotonNetwork.player.ID, c.gameObject.name);
+					zombie.ApplyDamage(damage, hit.point, direction, force, PhotonNetwork.player.ID, c.gameObject.name);
 				}
 				if (LevelManager.instance.hasPiercingBullet)
 					continue;

@@ -36,6 +36,7 @@ public class OnlinePlayTests
 		var bob = PhotonNetwork.playerList.First(p => p.name == "Bob");
 		Assert.True(Sent("SyncPlayerProperties", bob) && Sent("SyncAllRoomProperties", bob));
 		Assert.Contains("Bob joined the game", s.Screen());
+		Assert.Contains("Label: 1/0", s.Execute("remote Bob ScoreUpdate 14.0 1")); // Bob's zombie, my kill
 		s.Execute("wait 45");
 		Assert.Contains("YOU WILL BE REVIVED IF TEAM CAN MAKE IT TO NEXT WAVE", s.Screen());
 		Assert.Equal(bob.ID, Lm.master); // handed over for the death's ad
@@ -47,7 +48,7 @@ public class OnlinePlayTests
 		Assert.Equal(PhotonNetwork.player.ID, Lm.master);
 		s.Execute("wait 60");
 		Assert.Equal(LevelState.End, Lm.levelState);
-		Assert.Contains("Total Zombies Killed", s.Screen());
+		Assert.Contains("Label: ©14\nLabel: 1\nLabel: Total Zombies Killed", s.Screen());
 	}
 
 	[Fact]

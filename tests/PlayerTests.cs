@@ -150,11 +150,11 @@ public class PlayerTests : IDisposable
 	public void RepairButtonInTheRepairTriggerRestoresPiecesForScore()
 	{
 		Play();
+		s.Execute("wait 28"); // a zombie of the first wave breaks this barrier for its 5 s
 		s.Execute("goto RepairTrigger");
 		Assert.True(On("RepairButton"));
 		Assert.False(On("SwitchWeaponsButton"));
 		var barrier = GameObject.Find("RepairTrigger").GetComponentInParent<BarrierManager>();
-		barrier.DamageBarrier(60);
 		Assert.Equal(2, Fallen(barrier));
 		s.Execute("press RepairButton");
 		s.Execute("wait 2");

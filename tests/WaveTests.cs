@@ -60,6 +60,7 @@ public class WaveTests : IDisposable
 		s.Execute("release PrimaryFireButton");
 		for (int i = 0; i < 4; i++) KillOne(s);
 		Assert.DoesNotContain("Break", s.Screen());
+		s.Execute("press PrimaryFireButton"); // held into the break, released while disabled
 		s.Execute("wait 3");
 		string screen = s.Screen();
 		int earned = PlayerPrefs.GetInt("Coins") - coins;
@@ -68,9 +69,12 @@ public class WaveTests : IDisposable
 		Assert.Contains("GUIText: ©" + earned + " TRANSFERRED TO SHOP ACCOUNT", screen);
 		Assert.InRange(Sm.stateRemainingTime, 27f, 30f);
 		Assert.True(GameObject.Find("ShopButton").GetComponent<EasyButton>().enable);
+		s.Execute("release PrimaryFireButton");
+		int bullets = LevelManager.instance.playerWeapons.CurrentWeaponBehaviorComponent.bulletsLeft;
 		s.Execute("press SkipButton");
 		s.Execute("wait 3");
 		Assert.Contains("GUIText: Wave 2", s.Screen());
+		Assert.Equal(bullets, LevelManager.instance.playerWeapons.CurrentWeaponBehaviorComponent.bulletsLeft);
 		Assert.Equal(2, PlayerPrefs.GetInt("MaxWave"));
 	}
 
