@@ -49,7 +49,7 @@ public static class PlayerPrefab
 
 	static void BuildLocal(GameObject fps, NetworkSWAT swat)
 	{
-		// The Realistic FPS player layer 11, which the flags and the hostage take (as the SWAT hit zones).
+		// The Realistic FPS player layer 11, which the flags and the hostage take (as the SWAT body capsule).
 		GameObject player = Obj("Player", fps.transform, new Vector3(0f, 1f, 0f), PlayerLayer);
 		player.tag = Strings.TagPlayer;
 		CapsuleCollider capsule = player.AddComponent<CapsuleCollider>();
@@ -191,12 +191,15 @@ public static class PlayerPrefab
 
 	static void BuildRemote(GameObject body, NetworkSWAT swat)
 	{
-		body.layer = IgnoreRaycastLayer;
+		// The player collider capsule, the one collider the flags and the hostage take (NetworkSWAT switches it
+		// off while dead); a trigger, so shots go through it to the hit zones.
+		body.layer = PlayerLayer;
 		body.AddComponent<Animator>();
 		CapsuleCollider capsule = body.AddComponent<CapsuleCollider>();
 		capsule.center = new Vector3(0f, 0.9f, 0f);
 		capsule.radius = 0.4f;
 		capsule.height = 1.8f;
+		capsule.isTrigger = true;
 		swat.lodGroup = body.AddComponent<LODGroup>();
 		swat.fireAS = body.AddComponent<AudioSource>();
 		swat.reloadAS = body.AddComponent<AudioSource>();
@@ -220,9 +223,9 @@ public static class PlayerPrefab
 		}
 		body.AddComponent<LightBulbs>().affectedObjects = System.Array.ConvertAll(swat.meshRenderers, m => m.gameObject);
 
-		// Hit zones; WeaponBehavior passes the name as limb and hit area.
+		// Hit zones, on Default; WeaponBehavior passes the name as limb and hit area.
 		for (int i = 0; i < BodyParts.Length; i++)
-			Obj(BodyParts[i], body.transform, BodyPartPositions[i], PlayerLayer).AddComponent<BoxCollider>().size = BodyPartSizes[i];
+			Obj(BodyParts[i], body.transform, BodyPartPositions[i]).AddComponent<BoxCollider>().size = BodyPartSizes[i];
 
 		swat.weapon = Obj("Weapon", body.transform, new Vector3(0.2f, 1.3f, 0.3f)).transform;
 		Obj("Flash", swat.weapon, new Vector3(0f, 0f, 0.6f)).AddComponent<MeshRenderer>().material = Art.Mat("flash");

@@ -30,6 +30,7 @@ public class Session
 		Engine.Reset();
 		ResetStatics();
 		PhotonNetwork.Reset();
+		PhotonNetwork.InstantiationCache = Spawn;
 		Directory.CreateDirectory(dataDir);
 		Application.persistentDataPath = Path.GetFullPath(dataDir);
 		PlayerPrefs.Reload();
@@ -123,6 +124,7 @@ public class Session
 			case "join": return PhotonNetwork.inRoom ? JoinRoom(arg) : CreateRoom(a);
 			case "leave": PhotonNetwork.SimulateLeave(arg); return Frames(2);
 			case "remote": return Remote(a);
+			case "walk": return Walk(a[0], arg.Substring(a[0].Length).Trim());
 			case "sent": return Sent(arg);
 			case "pause":
 				Engine.Broadcast("OnApplicationFocus", false);
@@ -230,6 +232,14 @@ public class Session
 	{
 		var p = PhotonNetwork.SimulateJoin(name);
 		Frames(1);
+		Spawn(p);
+		return Frames(1);
+	}
+
+	// The avatar and walkie-talkie at a spawn point; the instantiation cache brings them this way too, for the players
+	// already in a room this client comes into.
+	static void Spawn(PhotonPlayer p)
+	{
 		var spawns = GameObject.Find("Player Spawn Points");
 		if (spawns != null)
 		{
@@ -237,7 +247,6 @@ public class Session
 			PhotonNetwork.SimulateInstantiate(p, "FpsPUN", s.position, s.rotation);
 			PhotonNetwork.SimulateInstantiate(p, "WalkieTalkie", Vector3.zero, Quaternion.identity);
 		}
-		return Frames(1);
 	}
 
 	// join NAME [WAVE] outside a room: NAME creates a room named NAME in the current lobby, with the properties the
@@ -265,7 +274,7 @@ public class Session
 	}
 
 	// remote NAME RPC ARGS: the RPC goes to NAME's avatar when it has that method (a ToOwner one to this client's
-	// object that has it), else to NetworkManager. An argument x,y,z is a Vector3.
+	// object that has it), else to NetworkManager. Arguments as Arg reads them.
 	string Remote(string[] a)
 	{
 		var from = PhotonNetwork.playerList.FirstOrDefault(p => p.name == a[0]);
@@ -274,17 +283,43 @@ public class Session
 		var view = Object.FindObjectsOfType<PhotonView>().FirstOrDefault(v => v.ownerId == owner
 			&& v.GetComponents<MonoBehaviour>().Any(m => m.GetType().GetMethod(a[1], All & ~BindingFlags.DeclaredOnly) != null))
 			?? NetworkManager.me.GetComponent<PhotonView>();
-		var args = a.Skip(2).Select(s =>
+		PhotonNetwork.SimulateRPC(from, view, a[1], a.Skip(2).Select(Arg).ToArray());
+		return Frames(2);
+	}
+
+	// {k=v,...} a Hashtable with int keys, True/False a bool, a;b;c a float[], x,y,z a Vector3, then int, float or string.
+	static object Arg(string s)
+	{
+		int i;
+		float f;
+		if (s.StartsWith("{") && s.EndsWith("}"))
 		{
-			int i;
-			float f;
-			var v3 = s.Split(',');
-			if (v3.Length == 3) return (object)new Vector3(F(v3[0]), F(v3[1]), F(v3[2]));
-			if (int.TryParse(s, NumberStyles.Integer, Inv, out i)) return i;
-			if (float.TryParse(s, NumberStyles.Float, Inv, out f)) return f;
-			return s;
-		}).ToArray();
-		PhotonNetwork.SimulateRPC(from, view, a[1], args);
+			var h = new ExitGames.Client.Photon.Hashtable();
+			foreach (var kv in s.Substring(1, s.Length - 2).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+				h[int.Parse(kv.Substring(0, kv.IndexOf('=')), Inv)] = Arg(kv.Substring(kv.IndexOf('=') + 1));
+			return h;
+		}
+		if (s == "True" || s == "False") return s == "True";
+		if (s.Contains(';')) return s.Split(';').Select(F).ToArray();
+		var v3 = s.Split(',');
+		if (v3.Length == 3) return new Vector3(F(v3[0]), F(v3[1]), F(v3[2]));
+		if (int.TryParse(s, NumberStyles.Integer, Inv, out i)) return i;
+		if (float.TryParse(s, NumberStyles.Float, Inv, out f)) return f;
+		return s;
+	}
+
+	// walk NAME TARGET: NAME's client sends its avatar at TARGET (an object's position or x,y,z) in the serialize
+	// stream NetworkSWAT reads; the frames run until the avatar stands there.
+	static string Walk(string name, string target)
+	{
+		var from = PhotonNetwork.playerList.FirstOrDefault(p => p.name == name);
+		var swat = Object.FindObjectsOfType<NetworkSWAT>().FirstOrDefault(n => from != null && n.photonView.ownerId == from.ID);
+		if (swat == null) return "no avatar of " + name;
+		var v = Arg(target);
+		var at = v is Vector3 ? (Vector3)v : Target(target).position;
+		PhotonNetwork.SimulateSerialize(from, swat.photonView, at, Quaternion.identity, 0f, 0, 0f, 0f, false, false, false, 1, swat.health, false);
+		Frames(1);
+		for (int i = 0; i < 60 && (swat.transform.position - at).sqrMagnitude > 0.01f; i++) Frames(1);
 		return Frames(2);
 	}
 }

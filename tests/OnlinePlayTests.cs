@@ -118,6 +118,22 @@ public class OnlinePlayTests
 		Assert.InRange(Lm.stateRemainingTime, 4.8f, 5f);
 	}
 
+	// Ann's avatar comes with the instantiation cache, so her survival room is not lost before the master's sync.
+	[Fact]
+	public void JoiningASimulatedRoomBringsItsAvatarAndTheSyncPlaysItsWave()
+	{
+		var s = Online(0, "join Ann", "wait 1", "click Join", "wait 10");
+		var ann = PhotonNetwork.playerList.First(p => p.name == "Ann");
+		Assert.NotNull(PlayerManager.GetPlayer(ann.ID).networkSWAT);
+		Assert.Contains("SYNCHRONIZING", s.Screen());
+		s.Execute("remote Ann SyncPlayerProperties {0=1,1=Ann,3=True,9=True}");
+		s.Execute("remote Ann SyncAllRoomProperties {0=1,1=2,2=60.0,3=4} 0");
+		Assert.NotNull(Lm.player);
+		Assert.Equal(LevelState.PlayingWave, Lm.levelState);
+		Assert.Equal(4, Lm.currentWave);
+		Assert.True(PlayerManager.GetPlayer(ann.ID).ready);
+	}
+
 	[Fact]
 	public void PlayerPropertiesSyncBothWays()
 	{

@@ -32,6 +32,7 @@ public static class PhotonNetwork
 	private static readonly List<KeyValuePair<int, Action>> queue = new List<KeyValuePair<int, Action>>();
 	private static readonly List<KeyValuePair<GameObject, int>> instantiated = new List<KeyValuePair<GameObject, int>>();
 	private static readonly Dictionary<int, int> lastViewSubId = new Dictionary<int, int>();
+	private static readonly List<PhotonPlayer> cached = new List<PhotonPlayer>();
 	private static PhotonHandler handler;
 	private static bool connecting, listUpdateDue;
 	private static float serializeTimer;
@@ -60,16 +61,22 @@ public static class PhotonNetwork
 	public static bool FailNextConnect;
 	/// <summary>stand-in only: every RPC call that reached remote players, in order.</summary>
 	public static readonly List<SentRPC> SentRPCs = new List<SentRPC>();
+	/// <summary>stand-in only: the cloud's round-trip time in ms, which GetPing returns.</summary>
+	public static int RoundTripTime;
+	/// <summary>stand-in only: instantiates what a remote player instantiated before this client came into its room
+	/// (PUN's instantiation cache). Called for each such player once the message queue runs there, from the network's Update,
+	/// which comes before the scene's.</summary>
+	public static Action<PhotonPlayer> InstantiationCache;
 
 	static PhotonNetwork()
 	{
 		Reset();
 	}
 
-	// The cloud is in this process, so a round trip takes no time.
+	// The cloud is in this process: a round trip takes only the time the host sets (none by default).
 	public static int GetPing()
 	{
-		return 0;
+		return RoundTripTime;
 	}
 
 	/// <summary>Connects on the next frame, then joins `lobby` (PUN's autoJoinLobby).</summary>
@@ -276,10 +283,12 @@ public static class PhotonNetwork
 		rooms.Clear();
 		instantiated.Clear();
 		lastViewSubId.Clear();
+		cached.Clear();
 		SentRPCs.Clear();
 		player = new PhotonPlayer(true, -1, string.Empty);
 		room = null;
 		connected = connecting = insideLobby = listUpdateDue = FailNextConnect = false;
+		RoundTripTime = 0;
 		isMessageQueueRunning = true;
 		lobby = TypedLobby.Default;
 		sendRate = 20;
@@ -307,6 +316,7 @@ public static class PhotonNetwork
 
 	private static void Enter(Room r)
 	{
+		cached.AddRange(r.players);
 		player.ID = r.nextActorId++;
 		r.players.Add(player);
 		if (r.players.Count == 1) r.masterClientId = player.ID;
@@ -317,6 +327,7 @@ public static class PhotonNetwork
 
 	private static void Exit()
 	{
+		cached.Clear();
 		RemovePlayer(room, player);
 		room = null;
 		player.ID = -1;
@@ -457,9 +468,16 @@ public static class PhotonNetwork
 		return callArgs;
 	}
 
-	/// <summary>Owned views write at sendRateOnSerialize while other players share the room (PUN skips a lone player).</summary>
+	/// <summary>The instantiation cache arrives first. Owned views write at sendRateOnSerialize while other players share the room (PUN skips a lone player).</summary>
 	internal static void RunViewUpdate()
 	{
+		if (isMessageQueueRunning && cached.Count > 0)
+		{
+			PhotonPlayer[] arrived = cached.ToArray();
+			cached.Clear();
+			foreach (PhotonPlayer p in arrived)
+				if (room.players.Contains(p) && InstantiationCache != null) InstantiationCache(p);
+		}
 		serializeTimer += Time.unscaledDeltaTime;
 		if (room == null || room.players.Count < 2 || !isMessageQueueRunning || serializeTimer < 1f / sendRateOnSerialize) return;
 		serializeTimer = 0;
@@ -480,7 +498,7 @@ public static class PhotonNetwork
 	}
 }
 
-/// <summary>The hidden DontDestroyOnLoad object that runs the network: serialization in Update, callbacks at the end of each frame.</summary>
+/// <summary>The hidden DontDestroyOnLoad object that runs the network: the instantiation cache and serialization in Update, callbacks at the end of each frame.</summary>
 internal class PhotonHandler : UnityEngine.MonoBehaviour
 {
 	private void Start()
