@@ -85,13 +85,13 @@ public class BarrierManager : MonoBehaviour
 			}
 		}
 		
-		if (Input.GetMouseButtonDown(Constants.JKeyRepair))
+		if (Input.GetKeyDown("joystick button " + Constants.JKeyRepair))
 		{
-			On_ButtonDown("Repair");
+			On_ButtonDown("RepairButton");
 		}
-		if (Input.GetMouseButtonUp(Constants.JKeyRepair))
+		if (Input.GetKeyUp("joystick button " + Constants.JKeyRepair))
 		{
-			On_ButtonUp("Repair");
+			On_ButtonUp("RepairButton");
 		}
 	}
 	

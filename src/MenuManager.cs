@@ -976,7 +976,9 @@ public class MenuManager : MonoBehaviour, IGUI
 				// 4-player room at wave 1 on a random level.
 				if (filteredJoinableRooms.Length > 0)
 				{
-					PhotonNetwork.JoinRoom(filteredJoinableRooms[Random.Range(0, filteredJoinableRooms.Length)].name);
+					RoomInfo room = filteredJoinableRooms[Random.Range(0, filteredJoinableRooms.Length)];
+					PhotonNetwork.JoinRoom(room.name);
+					PlayerPrefs.SetInt("LevelToBeLoaded", (int)room.customProperties["level"]);
 				}
 				else
 				{
@@ -1081,16 +1083,18 @@ public class MenuManager : MonoBehaviour, IGUI
 				menuState = MenuState.Connecting;
 				if (filteredJoinableRooms.Length > 0)
 				{
-					PhotonNetwork.JoinRoom(filteredJoinableRooms[Random.Range(0, filteredJoinableRooms.Length)].name);
+					RoomInfo room = filteredJoinableRooms[Random.Range(0, filteredJoinableRooms.Length)];
+					PhotonNetwork.JoinRoom(room.name);
+					PlayerPrefs.SetInt("LevelToBeLoaded", (int)room.customProperties["level"]);
 				}
 				else
 				{
 					Hashtable roomProperties = new Hashtable();
 					roomProperties.Add("full", 0);
-					// New-mode levels are numbered after the survival levels: from
-					// levelTextures.Length - 1 up to newModeTextures.Length - 2 (the max is
-					// exclusive).
-					int level = Random.Range(levelTextures.Length - 1, newModeTextures.Length - 1);
+					// New-mode levels are numbered after the survival levels, one for each new-mode
+					// tile but the "all" one: from levelTextures.Length - 1 up to
+					// levelTextures.Length + newModeTextures.Length - 3 (the max is exclusive).
+					int level = Random.Range(levelTextures.Length - 1, levelTextures.Length + newModeTextures.Length - 2);
 					roomProperties.Add("level", level);
 					PlayerPrefs.SetInt("LevelToBeLoaded", level);
 					RoomOptions roomOptions = new RoomOptions() {cleanupCacheOnLeave = false, customRoomProperties = roomProperties, maxPlayers = 12, isOpen = true, isVisible = false, customRoomPropertiesForLobby = new[]{"level", "wave"}};
@@ -1454,7 +1458,8 @@ public class MenuManager : MonoBehaviour, IGUI
 	}
 		
 	/// <summary>
-	/// Rebuilds the filtered lists at most every 0.25 s rather than on every OnGUI call.
+	/// Rebuilds the filtered lists at most every 0.25 s rather than on every OnGUI call, and at
+	/// once after the room list changes.
 	/// filteredRooms holds every non-full room that matches the filter. filteredJoinableRooms also
 	/// drops survival rooms above the player's XP level.
 	/// </summary>
@@ -1687,6 +1692,7 @@ public class MenuManager : MonoBehaviour, IGUI
 	void OnReceivedRoomListUpdate()
 	{
 		rooms = PhotonNetwork.GetRoomList();
+		lastFilterUpdate = float.MinValue;
 	}
 
 	void OnFailedToConnectToPhoton(object parameters)

@@ -861,7 +861,7 @@ public class MenuShopManager : MonoBehaviour, IGUI
             }
             else
             {
-                SetOutfit(0);
+                SetOutfit(PlayerPrefs.GetInt("SelectedOutfit"));
                 isComingFromMenu = true;
             }
 

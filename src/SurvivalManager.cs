@@ -547,7 +547,10 @@ public class SurvivalManager : LevelManager, IGUI
 			if(instantRevives > 0)
 			{
 				if(DGUI.Button(10, 14.5f, 20, 3, "USE INSTANT REVIVE x" + instantRevives, DGUI.HAlign.LEFT))
+				{
+					PlayerPrefs.SetInt("InstaRevive", --instantRevives);
 					RevivePlayerSingle();
+				}
 			}
 			else if(!isRevived && isRewardAdAvailable && !Mivalix.Ads.AdManager.isAdShown)
 			{

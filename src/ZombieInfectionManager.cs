@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Infection mode: the first player to sync when the red team is empty becomes red, and everyone
-/// after joins blue. If time runs out, red is declared the winner.
+/// after joins blue. If time runs out, blue (the soldiers) wins.
 /// </summary>
 public class ZombieInfectionManager : LevelManager, IGUI
 {
@@ -62,10 +62,10 @@ public class ZombieInfectionManager : LevelManager, IGUI
 		{
 			if (levelState == LevelState.PlayingWave)
 			{
-				// When the timer expires the result is always Team.Red, with no count of either
-				// team.
-				NetworkManager.CallRPCOthers("EndGame", (byte)Team.Red, -1);
-				LevelManager.instance.EndGame((byte)Team.Red, -1);
+				// When the timer expires the soldiers have lasted the round: Team.Blue wins, with
+				// no count of either team.
+				NetworkManager.CallRPCOthers("EndGame", (byte)Team.Blue, -1);
+				LevelManager.instance.EndGame((byte)Team.Blue, -1);
 			}
 			else if (levelState == LevelState.WarmUp)
 			{

@@ -137,6 +137,9 @@ public class MenuTests : IDisposable
 		Run("click BUY");
 		Assert.Contains("Label: Camouflage", s.Screen());
 		Assert.Contains("[Button] BUY outfit", s.Screen());
+		// A visit to the shop from the menu keeps the chosen outfit.
+		Run("click BACK", "click shopIcon", "click BACK");
+		Assert.Equal(1, PlayerPrefs.GetInt("SelectedOutfit"));
 	}
 
 	[Fact]

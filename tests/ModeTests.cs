@@ -139,14 +139,14 @@ public class ModeTests
 	}
 
 	[Fact]
-	public void InfectionGoesOnWhileASoldierLivesAndRedWinsOnTime()
+	public void InfectionGoesOnWhileASoldierLivesAndSoldiersWinOnTime()
 	{
 		var s = Play(4);
 		LevelManager.instance.CheckTeams();
 		s.Execute("wait 1");
 		Assert.Equal(LevelState.PlayingWave, LevelManager.instance.levelState);
 		LevelManager.instance.SetStateEnd(0f);
-		Assert.Contains(">INFECTEDS</color> WIN", s.Execute("wait 1"));
+		Assert.Contains(">SOLDIERS</color> WIN", s.Execute("wait 1"));
 	}
 
 	[Fact]

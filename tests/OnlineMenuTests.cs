@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using ExitGames.Client.Photon;
 using UnityEngine;
 using Xunit;
@@ -14,18 +15,18 @@ public class OnlineMenuTests : IDisposable
 		Directory.Delete(dir, true);
 	}
 
-	Session Menu()
+	Session Menu(int seed = 1)
 	{
-		var s = new Session(dir, 1);
+		var s = new Session(dir, seed);
 		s.Execute("wait 6");
 		s.Execute("click Skip >>");
 		return s;
 	}
 
 	// Connected, in the lobby of mode tile `mode`.
-	Session Lobby(int mode)
+	Session Lobby(int mode, int seed = 1)
 	{
-		var s = Menu();
+		var s = Menu(seed);
 		s.Execute("click ONLINE - modsite.example");
 		s.Execute("wait 1");
 		s.Execute("click modeSelectionTextures" + mode);
@@ -105,22 +106,30 @@ public class OnlineMenuTests : IDisposable
 		Assert.Contains("Label: Bravo\nLabel: 2\nLabel: 1/4\n[Button-disabled] Low XP", list);
 		foreach (var hidden in new[] { "Full", "Bad", "NoWave", "Duel" }) Assert.DoesNotContain("Label: " + hidden + "\n", list);
 		s.Execute("click levelTextures1");
+		s.Execute("wait 0.3");
 		list = s.Screen();
 		Assert.Contains("Label: Bravo", list);
 		Assert.DoesNotContain("Label: Alpha", list);
+		// At once from one mode's list to another's: the new list is drawn from the new room list.
 		s.Execute("click BACK");
-		s.Execute("wait 1");
-		s.Execute("click modeSelectionTextures1");
-		s.Execute("wait 1");
+		Assert.DoesNotContain("Exception", s.Execute("click modeSelectionTextures1") + s.Execute("wait 1"));
 		list = s.Screen();
 		Assert.Contains("Label: Duel\nLabel: 1/12\n[Button] Join", list);
 		Assert.DoesNotContain("Label: Old\n", list);
 		s.Execute("click BACK");
-		s.Execute("wait 1");
-		s.Execute("click modeSelectionTextures0");
-		s.Execute("wait 1");
+		Assert.DoesNotContain("Exception", s.Execute("click modeSelectionTextures0") + s.Execute("wait 1"));
 		s.Execute("click RANDOM");
 		Assert.Equal("Alpha", PhotonNetwork.room.name);
+		Assert.Equal(1, PlayerPrefs.GetInt("LevelToBeLoaded"));
+		// New modes: RANDOM loads the joined room's map; with no room open it makes one on any new-mode map.
+		s = Lobby(1);
+		Room("Nine", "Deathmatch", 1, "level", 9);
+		s.Execute("wait 1");
+		s.Execute("click RANDOM");
+		Assert.Equal(9, PlayerPrefs.GetInt("LevelToBeLoaded"));
+		var levels = Enumerable.Range(1, 5).Select(i => { Lobby(1, i * 1000).Execute("click RANDOM"); return (int)PhotonNetwork.room.customProperties["level"]; }).ToArray();
+		Assert.All(levels, l => Assert.InRange(l, 6, 11));
+		Assert.True(levels.Distinct().Count() > 2);
 	}
 
 	[Fact]

@@ -161,6 +161,10 @@ public class PlayerTests : IDisposable
 		Assert.Equal(100f, barrier.Health);
 		Assert.Equal(0, Fallen(barrier));
 		Assert.Contains("Label: moneyTexture\nLabel: 20\n", s.Screen());
+		// The joystick button saved as REPAIR (4 at first start) repairs too.
+		barrier.DamageBarrier(60);
+		s.Execute("key joystick button 4");
+		Assert.True(barrier.Health > 40f);
 		s.Execute("goto Player Spawn Points");
 		Assert.True(On("SwitchWeaponsButton"));
 	}

@@ -86,10 +86,13 @@ public class WaveTests : IDisposable
 		var farthest = Enumerable.Range(0, spawns.childCount).Select(i => spawns.GetChild(i).position)
 			.OrderBy(p => -zombies.Sum(z => Vector3.Distance(p, z.transform.position))).First();
 		s.Execute("click USE INSTANT REVIVE x1");
+		Assert.Equal(0, PlayerPrefs.GetInt("InstaRevive"));
 		Assert.Equal(LevelState.PlayingWave, Sm.levelState);
 		Assert.Equal(40f, FPSPlayer.me.hitPoints);
 		Assert.True(Vector3.Distance(farthest, Sm.player.transform.Find("FPS/Player").position) < 0.5f);
-		Assert.Contains("[Button] MAIN MENU", s.Execute("wait 20"));
+		end = s.Execute("wait 20");
+		Assert.Contains("[Button] MAIN MENU", end);
+		Assert.Contains("WATCH & FREE REVIVE", end);
 		s.Execute("click MAIN MENU");
 		Assert.Equal("menu", Application.loadedLevelName);
 
