@@ -38,10 +38,13 @@ public class AdNetAds : MonoBehaviour {
 	void OnGUI() {
 		
 		if(visible && adLoaded) {
-			timer += Time.deltaTime;
-			
-			float f = (int)(timer / 4) / 4.0f;
-			pos = Mathf.Lerp(pos,f,Time.deltaTime * 8);	
+			// OnGUI runs for several events a frame; the scroll moves once, on the repaint.
+			if(Event.current.type == EventType.Repaint) {
+				timer += Time.deltaTime;
+				
+				float f = (int)(timer / 4) / 4.0f;
+				pos = Mathf.Lerp(pos,f,Time.deltaTime * 8);	
+			}
 			
 			GUI.depth = 10;
 			

@@ -13,7 +13,7 @@ public class Constants
     public const int NotificationDelayOneDay = 60 * 60 * 24;
     public const int NotificationDelayThreeDays = 60 * 60 * 24 * 3;
 	public const int NotificationDelayOneWeek = 60 * 60 * 24 * 7;
-	public const int NotificationDelayTwoWeeks = 60 * 60 * 24 * 15;
+	public const int NotificationDelayTwoWeeks = 60 * 60 * 24 * 14;
 	public const int NotificationDelayOneMonth = 60 * 60 * 24 * 30;
 	public const int NotificationOneDayReward = 300;
 	public const int NotificationThreeDaysReward = 1000;

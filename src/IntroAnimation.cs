@@ -221,6 +221,10 @@ public class IntroAnimation : MonoBehaviour, IGUI
 			lastFlash = Time.time;
 			flick = !flick;
 		}
+		else if (flash == 0)
+		{
+			flick = false;
+		}
 		
 		// This eases toward the target speed by 25% per frame, so it depends on frame rate, unlike
 		// the fades below, which scale with deltaTime.

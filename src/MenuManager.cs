@@ -309,9 +309,9 @@ public class MenuManager : MonoBehaviour, IGUI
 				catch
 				{
 				}
-				www.Dispose();
-				www = null;
 			}
+			www.Dispose();
+			www = null;
 		}
 	}
 

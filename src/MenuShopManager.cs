@@ -322,6 +322,9 @@ public class MenuShopManager : MonoBehaviour, IGUI
     {
         GUIDrawer.Unregister(this);
 
+        AdManager.OnRewardAdFecthed -= AdManager_OnRewardAdFecthed;
+        AdManager.OnRewardAdComplete -= AdManager_OnRewardAdViewed;
+
         FinalizeIt();
     }
 

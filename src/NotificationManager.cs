@@ -140,7 +140,7 @@ public class NotificationManager : MonoBehaviour
 		SetNotification(86400, "NotificationOneDay", 300);
 		SetNotification(259200, "NotificationThreeDays", 1000);
 		SetNotification(604800, "NotificationOneWeek", 4000);
-		SetNotification(1296000, "NotificationTwoWeeks", 10000);
+		SetNotification(1209600, "NotificationTwoWeeks", 10000);
 		SetNotification(2592000, "NotificationOneMonth", 20000);	
 	}
 	

@@ -11,9 +11,9 @@ public class RoomInfoDummy {
 	public Hashtable customProperties = new Hashtable();
 	public RoomInfoDummy()  {
 		name = 
-			Utility.MilitaryCodes[Random.Range(0, Utility.MilitaryCodes.Length-1)] +" "+ 
-			Utility.MilitaryCodes[Random.Range(0, Utility.MilitaryCodes.Length-1)] +" "+
-			Utility.MilitaryCodes[Random.Range(0, Utility.MilitaryCodes.Length-1)]; 
+			Utility.MilitaryCodes[Random.Range(0, Utility.MilitaryCodes.Length)] +" "+ 
+			Utility.MilitaryCodes[Random.Range(0, Utility.MilitaryCodes.Length)] +" "+
+			Utility.MilitaryCodes[Random.Range(0, Utility.MilitaryCodes.Length)]; 
 		// Unity's integer Random.Range excludes its maximum, so this gives 1 to 3 players.
 		playerCount = Random.Range(1,4);
 		// By the same rule, wave falls in 0 to 99 and level in 0 to 4.
@@ -25,9 +25,9 @@ public class RoomInfoDummy {
 	/// </summary>
 	public RoomInfoDummy(int level)  {
 		name = 
-			Utility.MilitaryCodes[Random.Range(0, Utility.MilitaryCodes.Length-1)] +" "+ 
-			Utility.MilitaryCodes[Random.Range(0, Utility.MilitaryCodes.Length-1)] +" "+
-			Utility.MilitaryCodes[Random.Range(0, Utility.MilitaryCodes.Length-1)]; 
+			Utility.MilitaryCodes[Random.Range(0, Utility.MilitaryCodes.Length)] +" "+ 
+			Utility.MilitaryCodes[Random.Range(0, Utility.MilitaryCodes.Length)] +" "+
+			Utility.MilitaryCodes[Random.Range(0, Utility.MilitaryCodes.Length)]; 
 		playerCount = 0;
 		customProperties.Add("wave", 1);
 		customProperties.Add("level", level);

@@ -99,15 +99,15 @@ public class Utility
 	
 	public static string RandomRoomName()
 	{
-		return MilitaryCodes[Random.Range(0, MilitaryCodes.Length - 1)] +
-			" " + MilitaryCodes[Random.Range(0, MilitaryCodes.Length - 1)] +
-			" " +  MilitaryDigits[Random.Range(0, MilitaryDigits.Length - 1)];
+		return MilitaryCodes[Random.Range(0, MilitaryCodes.Length)] +
+			" " + MilitaryCodes[Random.Range(0, MilitaryCodes.Length)] +
+			" " +  MilitaryDigits[Random.Range(0, MilitaryDigits.Length)];
 	}
 	
 	public static string RandomName()
 	{
-		return MilitaryCodes[Random.Range(0, MilitaryCodes.Length - 1)] +
-			" " +  MilitaryDigits[Random.Range(0, MilitaryDigits.Length - 1)];
+		return MilitaryCodes[Random.Range(0, MilitaryCodes.Length)] +
+			" " +  MilitaryDigits[Random.Range(0, MilitaryDigits.Length)];
 	}
 	
 	/// <summary>

@@ -14,8 +14,14 @@ public class XMLOp
 	{
 		System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(item.GetType());
 		StreamWriter streamWriter = new StreamWriter(path);
-		ser.Serialize(streamWriter.BaseStream, item);
-		streamWriter.Close();		
+		try
+		{
+			ser.Serialize(streamWriter.BaseStream, item);
+		}
+		finally
+		{
+			streamWriter.Close();		
+		}
 	}
 	
 	public static List<T> DeserializeListFromString<T>(string fileContents)
@@ -34,9 +40,15 @@ public class XMLOp
 	{
 		System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(typeof(T));
 		StreamReader streamReader = new StreamReader(path);
-		object anyObj = ser.Deserialize(streamReader.BaseStream);
-		streamReader.Close();
-		return anyObj;
+		try
+		{
+			object anyObj = ser.Deserialize(streamReader.BaseStream);
+			return anyObj;
+		}
+		finally
+		{
+			streamReader.Close();
+		}
 	}
 	
 	/// <summary>

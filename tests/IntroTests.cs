@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -36,6 +37,24 @@ public class IntroTests
 		s.Execute("wait 1");
 		Assert.Equal("menu", Application.loadedLevelName);
 		Assert.Contains("[Button] ONLINE - modsite.example", s.Screen());
+		Directory.Delete(dir, true);
+	}
+
+	// The animation's flash of 0 turns the black flicker off, whatever its phase.
+	[Fact]
+	public void FlashZeroEndsTheFlicker()
+	{
+		var dir = NewDir();
+		var s = new Session(dir, 1);
+		var intro = UnityEngine.Object.FindObjectOfType<IntroAnimation>();
+		intro.screenAlphaTo = 0f;
+		intro.flash = 0.1f;
+		s.Execute("wait 3");
+		Func<bool> black = () => GUI.Controls.Any(c => c.Text == "screen");
+		while (!black()) s.Execute("wait 0.02");
+		intro.flash = 0f;
+		s.Execute("wait 1");
+		Assert.False(black());
 		Directory.Delete(dir, true);
 	}
 }

@@ -138,6 +138,10 @@ public class MenuTests : IDisposable
 		Assert.Equal(1, PlayerPrefs.GetInt("SelectedOutfit"));
 		Assert.Equal(64, PlayerPrefs.GetInt("Flag"));
 		Assert.Equal("Rambo", PlayerPrefs.GetString("PlayerName"));
+		// The shop left open for this scene pays nothing for a reward ad watched elsewhere.
+		Mivalix.Ads.AdManager.ShowRewarded();
+		Run("wait 0.1");
+		Assert.Equal(0, PlayerPrefs.GetInt("Coins"));
 		Run("click BUY");
 		Assert.Contains("Label: Camouflage", s.Screen());
 		Assert.Contains("[Button] BUY outfit", s.Screen());
