@@ -229,13 +229,16 @@ public class BarrierManager : MonoBehaviour
 	public void ResetBarrier ()
 	{
 		barrierHealth = 100f;
+		barrierIndex = -1;
+		isBreakable = true;
 		
-		// Only health and transforms are reset. barrierIndex, isBreakable and the rigidbody states
-		// are left as they are.
+		// Every piece stands again, held in place as at the start.
 		for (int i = 0; i < barriers.Length; i++)
 		{
 			barriers[i].transform.position = barrierPositions[i];
 			barriers[i].transform.rotation = barrierRotations[i];
+			barriers[i].GetComponent<Rigidbody>().isKinematic = true;
+			barriers[i].GetComponent<Rigidbody>().useGravity = false;
 		}
 	}
 	

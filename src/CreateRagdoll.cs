@@ -17,6 +17,7 @@ public class CreateRagdoll : MonoBehaviour {
 	public Material[] outfits;
 	public SkinnedMeshRenderer[] meshRenderers; //tshirt jeans pants head body
 	public Material dissovleMaterial;
+	private Material[] dissolveMaterials;
 	private void Ragdollize () {
 
 		if(targetCharacter != null) {
@@ -33,7 +34,7 @@ public class CreateRagdoll : MonoBehaviour {
 		
 			Rigidbody hitRigidbody = null;
 			
-			if(hitLimb != null) {
+			if(hitLimb != null && FindChildInChildren(transform, hitLimb) != null) {
 				hitRigidbody = FindChildInChildren(transform, hitLimb).GetComponent<Rigidbody>();
 			}
 			
@@ -87,6 +88,7 @@ public class CreateRagdoll : MonoBehaviour {
 
 		Renderer[] rs = GetComponentsInChildren<Renderer>();
 		Material[] mats = new Material[rs.Length];
+		dissolveMaterials = mats;
 		int i = 0;
 		Vector2 o = new Vector2(UnityEngine.Random.Range(0.0f,1.0f),UnityEngine.Random.Range(0.0f,1.0f));
 
@@ -119,6 +121,14 @@ public class CreateRagdoll : MonoBehaviour {
 			}
 
 			yield return null;
+		}
+	}
+
+	void OnDestroy() {
+		if(dissolveMaterials != null) {
+			foreach(Material mat in dissolveMaterials) {
+				Destroy(mat);
+			}
 		}
 	}
 

@@ -531,10 +531,10 @@ public class FPSPlayer : MonoBehaviour
 			// Die on this GameObject.
 			SendMessage("Die");
 
-            // The death counts even when whoHit is -1 (no known killer); then no kill or log entry
-            // is made.
+            // The death counts even when whoHit is -1 (no known killer) or the killer has left; then no
+            // kill or log entry is made.
             PlayerManager.SetDeathCount(PhotonNetwork.player.ID, PlayerManager.GetDeathCount(PhotonNetwork.player.ID) + 1);
-            if (whoHit != -1) {
+            if (whoHit != -1 && PhotonPlayer.Find(whoHit) != null) {
                 PhotonPlayer whoKilled = PhotonPlayer.Find(whoHit);
                 PlayerManager.SetKillCount(whoKilled.ID, PlayerManager.GetKillCount(whoKilled.ID) + 1);
 

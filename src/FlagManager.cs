@@ -163,11 +163,11 @@ public class FlagManager : MonoBehaviour, IGUI
 		
 		if(LevelManager.instance != null)
 		{
-			if(flagTeam == Team.Red)
+			if(PlayerManager.GetTeam(PhotonNetwork.player.ID) == flagTeam)
 			{
 				if(carryingPlayer != null)
 				{
-					if((PlayerManager.GetPlayer(carryingPlayer.photonView.ownerId).team == Team.Blue && PlayerManager.GetTeam(PhotonNetwork.player.ID) == Team.Red) || (PlayerManager.GetPlayer(carryingPlayer.photonView.ownerId).team == Team.Red && PlayerManager.GetTeam(PhotonNetwork.player.ID) == Team.Blue))
+					if(PlayerManager.GetPlayer(carryingPlayer.photonView.ownerId).team != flagTeam)
 					{				
 						if(LevelManager.instance.playerState == PlayerState.Alive && LevelManager.instance.isPaused == false)
 						{
@@ -297,6 +297,8 @@ public class FlagManager : MonoBehaviour, IGUI
 	/// </summary>
 	void OnPickup(NetworkSWAT player)
 	{
+		returnTimer = -1f;
+		
 		//if player returns the flag back
 		if(PlayerManager.GetPlayer(player.photonView.ownerId).team == flagTeam)
 		{

@@ -201,7 +201,7 @@ public class HostageManager : MonoBehaviour, IGUI
 	}
 	void CaptureHostage()
 	{
-		if(PhotonNetwork.isMasterClient)
+		if(PhotonNetwork.isMasterClient && carryingPlayer != null)
 		{
 			LevelManager.instance.AddScore(carryingPlayer.photonView.owner.ID, 350f, false);
 			myPhotonView.RPC("OnCapture", PhotonTargets.AllBuffered);

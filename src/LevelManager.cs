@@ -1210,7 +1210,6 @@ public class LevelManager : MonoBehaviour, IGUI
                 if (Mivalix.Ads.AdManager.isAdShown)
                     return;
 
-                UpdateButtons();
                 if (player != null) player.transform.GetChild(0).gameObject.SetActive(false);
                 if (watchPositions.Count > 0)
                 {
@@ -1219,6 +1218,7 @@ public class LevelManager : MonoBehaviour, IGUI
                     watchCam.transform.rotation = watchPositions[Random.Range(0, watchPositions.Count)].rotation;
                 }
                 playerState = PlayerState.Disconnect;
+                UpdateButtons();
                 disconnectTimer = 0;
             }
 
@@ -1816,8 +1816,8 @@ public class LevelManager : MonoBehaviour, IGUI
 
             public int deadZombiesTotal
             {
-                get { return IsNull(GetRoomProperty(RoomParams.deadZombies), 0); }
-                set { SyncRoomProperty(RoomParams.deadZombies, value); }
+                get { return IsNull(GetRoomProperty(RoomParams.deadZombiesTotal), 0); }
+                set { SyncRoomProperty(RoomParams.deadZombiesTotal, value); }
             }
 
             public int healthpackZombie
@@ -1911,7 +1911,7 @@ public class LevelManager : MonoBehaviour, IGUI
             public float GetBarrierHealth(int id)
             {
                 // A barrier with no stored entry reads as 100.
-                return IsNull(GetRoomProperty((RoomParams)System.Enum.Parse(typeof(RoomParams), "barrier" + id)), 100);
+                return IsNull(GetRoomProperty((RoomParams)System.Enum.Parse(typeof(RoomParams), "barrier" + id)), 100f);
             }
 
             public void SyncTime(int playerId)

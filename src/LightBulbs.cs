@@ -99,6 +99,7 @@ public class LightBulbs : MonoBehaviour
             }
             else
             {
+                lights = null;
                 Debug.Log("Light data does not exist in Resources folder!");
             }
         }

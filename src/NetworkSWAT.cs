@@ -280,7 +280,7 @@ public class NetworkSWAT : Photon.MonoBehaviour
 				{
 					weapon.LookAt(leftWeaponPos);
 				}
-				float num = Mathf.Clamp(correctPlayerRot.eulerAngles.y - t.eulerAngles.y, -20f, 20f);
+				float num = Mathf.Clamp(Mathf.DeltaAngle(t.eulerAngles.y, correctPlayerRot.eulerAngles.y), -20f, 20f);
 				if (Mathf.Abs(num) > 1f && direction.magnitude < 0.05f)
 				{
 					animator.SetFloat(SWATAnimStates.vx, Mathf.SmoothStep(animator.GetFloat(SWATAnimStates.vx), Mathf.Clamp(num / 5f, -1f, 1f), Time.deltaTime * 4f));

@@ -46,8 +46,8 @@ public class PlayerManager : MonoBehaviour {
         //find inactive players
         foreach (KeyValuePair<int, PlayerData> player in playerData)
         {
-            //the player was destroyed
-            if( player.Value.transform == null )
+            //the player has left and its avatar is gone
+            if( player.Value.transform == null && PhotonPlayer.Find(player.Key) == null )
                 removePlayerList.Add(player.Key);
         }
 
@@ -287,7 +287,7 @@ public class PlayerManager : MonoBehaviour {
         int playerID = (int)props[(int)PlayerParams.ID];
 
         if (!playerData.ContainsKey(playerID))
-            AddPlayer(playerID, null, null, string.Empty);
+            playerData.Add(playerID, new PlayerData());
 
         var enumerator = props.Keys.GetEnumerator();
         while (enumerator.MoveNext())

@@ -17,5 +17,6 @@ public enum RoomParams
 	barrier1,
 	barrier2,
 	barrier3,
-	barrier4
+	barrier4,
+	deadZombiesTotal
 }

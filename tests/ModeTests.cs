@@ -69,6 +69,18 @@ public class ModeTests
 		Assert.Contains(">Bob</color> returned the", s.Execute("wait 0.5"));
 		Assert.Equal(home, flag.position);
 		Assert.Contains(PhotonNetwork.SentRPCs, r => r.method == "ScoreUpdate" && r.target.ToString().Contains("Bob") && (float)r.args[0] == 50f);
+		// Picked up again before the last drop's timer runs out: the flag stays with its carrier.
+		s.Execute("wait 8");
+		s.Execute("goto " + flag.name);
+		s.Execute("wait 25");
+		Assert.NotNull(Enemy.carryingPlayer);
+	}
+
+	[Fact]
+	public void AnEnemyCarrierWarnsTheFlagsTeam()
+	{
+		var s = Play(3, Team.Blue);
+		Assert.Contains("Warning! Enemy team has your flag!", s.Execute("walk Bob BlueFlag"));
 	}
 
 	[Fact]
@@ -101,6 +113,16 @@ public class ModeTests
 		s.Execute("goto HostageRescueZone");
 		Assert.Contains(">RESCUE TEAM</color> WINS", s.Execute("wait 6"));
 		Assert.Equal(coins + 350, Coins);
+	}
+
+	// Nobody leads the hostage that stands in the rescue zone: no rescue, and no exception on the master.
+	[Fact]
+	public void TheHostageAloneInTheRescueZoneIsNoRescue()
+	{
+		var s = Play(5, Team.Blue);
+		HostageManager.me.transform.position = GameObject.Find("HostageRescueZone").transform.position;
+		Assert.DoesNotContain("Exception", s.Execute("wait 1"));
+		Assert.Equal(LevelState.PlayingWave, LevelManager.instance.levelState);
 	}
 
 	// HostageManager compares squared distances: it follows from 6 up to 400 (about 2.4 to 20 m).

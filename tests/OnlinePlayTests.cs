@@ -148,6 +148,23 @@ public class OnlinePlayTests
 		Assert.Equal(Team.Blue, PlayerManager.GetTeam(bob.ID));
 		Assert.Equal(4, PlayerManager.GetKillCount(bob.ID));
 		Assert.Same(Lm.outfits[3], PlayerManager.GetPlayer(bob.ID).networkSWAT.meshRenderers[0].material);
+		// Carl, in the room with no avatar yet, keeps what the sync brought, and nothing about him is sent back.
+		var carl = PhotonNetwork.SimulateJoin("Carl");
+		PhotonNetwork.SimulateRPC(bob, NetworkManager.me.photonView, "SyncPlayerProperties", new Hashtable { { PlayerParams.ID, carl.ID }, { PlayerParams.name, "Carl" }, { PlayerParams.team, (int)Team.Red } });
+		s.Execute("wait 0.1");
+		Assert.Equal(Team.Red, PlayerManager.GetTeam(carl.ID));
+		Assert.DoesNotContain(PhotonNetwork.SentRPCs, r => r.method == "SyncPlayerProperty" && Equals(r.args[0], carl.ID));
+	}
+
+	// A remote player's ragdoll hit on a limb it lacks is thrown by the spine, plays its death sound and goes.
+	[Fact]
+	public void ARagdollHitOnAnUnknownLimbStillPlaysAndGoes()
+	{
+		var s = Room(2, "wait 16");
+		Assert.DoesNotContain("Exception", s.Execute("remote Bob KillSelf Nothing 0,0,1 10 1 0"));
+		Assert.True(GameObject.Find("SwatRagdoll(Clone)").GetComponent<AudioSource>().isPlaying);
+		s.Execute("wait 7");
+		Assert.Null(GameObject.Find("SwatRagdoll(Clone)"));
 	}
 
 	[Fact]

@@ -190,6 +190,7 @@ public class PlayerTests : IDisposable
 			Assert.Equal(step[1], Fallen(b));
 		}
 		Assert.Equal(100f, b.Health);
+		Assert.Equal(100f, Lm.GetBarrierHealth(b.barrierId));
 	}
 
 	[Fact]
