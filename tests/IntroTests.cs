@@ -51,7 +51,8 @@ public class IntroTests
 		intro.flash = 0.1f;
 		s.Execute("wait 3");
 		Func<bool> black = () => GUI.Controls.Any(c => c.Text == "screen");
-		while (!black()) s.Execute("wait 0.02");
+		for (int i = 0; i < 50 && !black(); i++) s.Execute("wait 0.02");
+		Assert.True(black());
 		intro.flash = 0f;
 		s.Execute("wait 1");
 		Assert.False(black());
