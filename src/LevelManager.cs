@@ -263,14 +263,14 @@ public class LevelManager : MonoBehaviour, IGUI
             {
                 if (isSinglePlayer)
                 {
-                    if (Mivalix.Ads.AdManager.IsTimeOkForLoadInterstitial(300))
+                    if (Mivalix.Ads.AdManager.IsTimeOkForLoadInterstitial(Constants.RegularInterstitialAdInSecondsOffline))
                     {
                         restAdId = Mivalix.Ads.AdManager.LoadInterstitial(false);
                     }
                 }
                 else
                 {
-                    if (Mivalix.Ads.AdManager.IsTimeOkForLoadInterstitial(300))
+                    if (Mivalix.Ads.AdManager.IsTimeOkForLoadInterstitial(Constants.RegularInterstitialAdInSecondsOnline))
                     {
                         restAdId = Mivalix.Ads.AdManager.LoadInterstitial(false);
                     }
@@ -782,7 +782,7 @@ public class LevelManager : MonoBehaviour, IGUI
                 {
                     playerState = PlayerState.Dead;
                     // Dead for 5 seconds, measured on scaled time by IsPlayerStateTimeOver.
-                    playerStateEnd = Time.time + 5;
+                    playerStateEnd = Time.time + Constants.RespawnTimeout;
 
                     LevelLoadFade.me.DestroyFade();
 
@@ -823,7 +823,7 @@ public class LevelManager : MonoBehaviour, IGUI
             {
                 healthPacks--;
                 PlayerPrefs.SetInt("HealthPack", healthPacks);
-                fpsPlayer.HealPlayer(60, 60);
+                fpsPlayer.HealPlayer(Constants.FirstAidKitButtonHeal, Constants.FirstAidKitButtonHeal);
                 CheckHealthPackButton();
             }
 
@@ -908,7 +908,7 @@ public class LevelManager : MonoBehaviour, IGUI
                     // playerStateEnd in IsPlayerStateTimeOver.
                     PlayerManager.SetInvulnerabality(PhotonNetwork.player.ID, true);
                     playerState = PlayerState.Invulnerable;
-                    playerStateEnd = Time.time + 6;
+                    playerStateEnd = Time.time + Constants.VulnerabilityTimeout;
                 }
             }
 
@@ -1426,7 +1426,7 @@ public class LevelManager : MonoBehaviour, IGUI
                     // the game.
                     if (PlayerManager.HasAnyoneInTeam(Team.Blue) == false)
                     {
-                        NetworkManager.CallRPCAll("EndGame", (byte) 1, -1);
+                        NetworkManager.CallRPCAll("EndGame", (byte)Team.Red, -1);
                     }
                 }
             }
@@ -1852,29 +1852,29 @@ public class LevelManager : MonoBehaviour, IGUI
                     switch (levelState)
                     {
                         case LevelState.WarmUp:
-                            stateDuration = 15f;
+                            stateDuration = Constants.WarmUpTimeout;
                             break;
                         case LevelState.BetweenWaves:
-                            stateDuration = 30f;
+                            stateDuration = Constants.BetweenWavesTimeout;
                             break;
                         case LevelState.PlayingWave:
                         {
                             switch (gameMode)
                             {
                                 case GameMode.CaptureTheFlag:
-                                    stateDuration = 600;
+                                    stateDuration = Constants.CaptureTheFlagTimeout;
                                     break;
                                 case GameMode.Deathmatch:
-                                    stateDuration = 480;
+                                    stateDuration = Constants.DeathmatchTimeout;
                                     break;
                                 case GameMode.TeamDeathmatch:
-                                    stateDuration = 480;
+                                    stateDuration = Constants.TeamDeathmatchTimeout;
                                     break;
                                 case GameMode.HostageRescue:
-                                    stateDuration = 600;
+                                    stateDuration = Constants.HostageRescueTimeout;
                                     break;
                                 case GameMode.ZombieInfection:
-                                    stateDuration = 600;
+                                    stateDuration = Constants.ZombieInfectionTimeout;
                                     break;
                             }
                         } break;
