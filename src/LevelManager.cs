@@ -362,22 +362,22 @@ public class LevelManager : MonoBehaviour, IGUI
 
             for (int i = 0; i < watchPositionsContainer.childCount; i++)
             {
-                watchPositions.Add(watchPositionsContainer.GetChild(i).transform);
+                watchPositions.Add(watchPositionsContainer.GetChild(i));
             }
 
             for (int i = 0; i < playerSpawnPointsContainer.childCount; i++)
             {
-                Transform newTransform = playerSpawnPointsContainer.GetChild(i);
-                playerSpawnPoints.Add(newTransform.transform);
+                Transform spawnPoint = playerSpawnPointsContainer.GetChild(i);
+                playerSpawnPoints.Add(spawnPoint);
 
                 // Points tagged RedSpawn are red spawns. Every other point counts as a blue spawn.
-                if (newTransform.CompareTag("RedSpawn"))
+                if (spawnPoint.CompareTag("RedSpawn"))
                 {
-                    redSpawnPoints.Add(newTransform.transform);
+                    redSpawnPoints.Add(spawnPoint);
                 }
                 else
                 {
-                    blueSpawnPoints.Add(newTransform.transform);
+                    blueSpawnPoints.Add(spawnPoint);
                 }
             }
 
@@ -456,7 +456,7 @@ public class LevelManager : MonoBehaviour, IGUI
                 position = hit.point + new Vector3(Random.Range(-0.25f, 0.25f), 0, Random.Range(-0.25f, 0.25f)); 
 
             playerName = PhotonNetwork.player.name;
-            player = (GameObject)PhotonNetwork.Instantiate("FpsPUN", position, Quaternion.identity, 0);
+            player = PhotonNetwork.Instantiate("FpsPUN", position, Quaternion.identity, 0);
             PhotonNetwork.Instantiate("WalkieTalkie", Vector3.zero, Quaternion.identity, 0);
             playerWeapons = player.GetComponentInChildren<PlayerWeapons>();
             fpsPlayer = player.GetComponentInChildren<FPSPlayer>();
@@ -1580,11 +1580,11 @@ public class LevelManager : MonoBehaviour, IGUI
                 }
             }
 
-            protected void OnPhotonPlayerDisconnected(PhotonPlayer newPlayer)
+            protected void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
             {
                 numberOfPlayers =
                     PhotonNetwork.playerList.Length;
-                GameLogManager.me.AddText(newPlayer.name + " left the game");
+                GameLogManager.me.AddText(otherPlayer.name + " left the game");
             }
 
             protected void OnDisconnectedFromPhoton()
@@ -1642,16 +1642,16 @@ public class LevelManager : MonoBehaviour, IGUI
                 switch (key)
                 {
                     case RoomParams.barrier1:
-                        (BarrierManager.GetBarrierById(NetworkManager.me.barrierManagers, 1)).SetBarrierHealth((float) value, true);
+                        BarrierManager.GetBarrierById(NetworkManager.me.barrierManagers, 1).SetBarrierHealth((float) value, true);
                         break;
                     case RoomParams.barrier2:
-                        (BarrierManager.GetBarrierById(NetworkManager.me.barrierManagers, 2)).SetBarrierHealth((float) value, true);
+                        BarrierManager.GetBarrierById(NetworkManager.me.barrierManagers, 2).SetBarrierHealth((float) value, true);
                         break;
                     case RoomParams.barrier3:
-                        (BarrierManager.GetBarrierById(NetworkManager.me.barrierManagers, 3)).SetBarrierHealth((float) value, true);
+                        BarrierManager.GetBarrierById(NetworkManager.me.barrierManagers, 3).SetBarrierHealth((float) value, true);
                         break;
                     case RoomParams.barrier4:
-                        (BarrierManager.GetBarrierById(NetworkManager.me.barrierManagers, 4)).SetBarrierHealth((float) value, true);
+                        BarrierManager.GetBarrierById(NetworkManager.me.barrierManagers, 4).SetBarrierHealth((float) value, true);
                         break;
                     case RoomParams.levelState:
                         UpdateButtons();
