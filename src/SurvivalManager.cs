@@ -108,11 +108,11 @@ public class SurvivalManager : LevelManager, IGUI
 			{
 				// At most 12 zombies are alive at once. The spawn timer pauses while the cap is
 				// reached.
-				if(aliveZombies < 12)
+				if(aliveZombies < Constants.MaxConcurrentZombies)
 				{
 					zombieSpawnTimer += Time.deltaTime;
 					if(zombieSpawnTimer >= Constants.ZombieSpawnTimeout(currentWave))
-						SpawnZombie(ZombieSpawn.Ground, (currentWave % 3 == 0 && spawnedZombies % 10 == 0 && spawnedZombies * 2 > targetZombies));
+						SpawnZombie(ZombieSpawn.Ground, currentWave % Constants.BossWave == 0 && spawnedZombies % Constants.BossZombieCount == 0 && spawnedZombies * 2 > targetZombies);
 				}
 			}
 		}
@@ -140,7 +140,7 @@ public class SurvivalManager : LevelManager, IGUI
 	protected void DoSurvivalActions()
 	{
 		// Only the master sets the warm-up timer, so all clients follow one clock.
-		if(IsMasterClient()) SetStateEnd(15);
+		if(IsMasterClient()) SetStateEnd(Constants.WarmUpTimeout);
 		PlayerManager.GetPlayer(PhotonNetwork.player.ID).alive = true;
 		SetOutfitAndFlag(PhotonNetwork.player.ID);
 	}
@@ -160,7 +160,7 @@ public class SurvivalManager : LevelManager, IGUI
 		numberOfPlayers = 1;
 		Time.timeScale = 1;
 		UpdateButtons();
-		SetStateEnd(15);
+		SetStateEnd(Constants.WarmUpTimeout);
 		levelState = LevelState.WarmUp;
 	}
 
@@ -196,7 +196,7 @@ public class SurvivalManager : LevelManager, IGUI
 	{
 		// The break lasts 30 s, and the multiplier starts at 0 so fast break is off at the start
 		// of every break.
-		SetStateEnd(30);
+		SetStateEnd(Constants.BetweenWavesTimeout);
 		levelState = LevelState.BetweenWaves;
 		betweenWavesTimerMultiplier = 0;
 
@@ -339,7 +339,7 @@ public class SurvivalManager : LevelManager, IGUI
 
 	public void ToggleFastBreak(bool isOn)
 	{
-		if(isOn) betweenWavesTimerMultiplier = 10;
+		if(isOn) betweenWavesTimerMultiplier = Constants.BetweenWavesFast;
 		else betweenWavesTimerMultiplier = 0;
 	}
 
@@ -407,7 +407,7 @@ public class SurvivalManager : LevelManager, IGUI
 		if(fpsPlayer != null && !isPaused)
 		{
 			//break timer
-			float timerRatio = Mathf.Min(1, (30f - stateRemainingTime) / 30f );
+			float timerRatio = Mathf.Min(1, (Constants.BetweenWavesTimeout - stateRemainingTime) / Constants.BetweenWavesTimeout);
 			if(levelState == LevelState.BetweenWaves)
 			{
 				GUI.DrawTexture(DGUI.Rect(12.5f, 0.1f, 15, 0.2f, DGUI.HAlign.LEFT), timerBgTex);
