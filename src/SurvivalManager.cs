@@ -49,9 +49,9 @@ public class SurvivalManager : LevelManager, IGUI
 		}
 
 		for(int i = 0; i < zombieClimbPointsContainer.childCount; i++)
-			zombieClimbPoints.Add(zombieClimbPointsContainer.GetChild(i).transform);
+			zombieClimbPoints.Add(zombieClimbPointsContainer.GetChild(i));
 		for(int i = 0; i < zombieJumpPointsContainer.childCount; i++)
-			zombieJumpPoints.Add(zombieJumpPointsContainer.GetChild(i).transform);
+			zombieJumpPoints.Add(zombieJumpPointsContainer.GetChild(i));
 
 		if(isSinglePlayer)
 		{
@@ -498,7 +498,6 @@ public class SurvivalManager : LevelManager, IGUI
 		// The solo end box is taller because it holds the revive row. Its labels shift up by 1.5
 		// grid units.
 		float yOffset = isSinglePlayer ? 1.5f : 0;
-		float gameplayTime = playTime;
 
 		// banner for score
 		if(!isSinglePlayer) DGUI.Box(7, 3, 26, 14, string.Empty, DGUI.HAlign.LEFT);
@@ -512,7 +511,7 @@ public class SurvivalManager : LevelManager, IGUI
 		GUI.skin.label.alignment = TextAnchor.UpperRight;
 
 		DGUI.Label(10, 5 - yOffset, 20, 3, currentWave.ToString(), DGUI.HAlign.LEFT);
-		DGUI.Label(10, 6.5f - yOffset, 20, 3, Mathf.FloorToInt(gameplayTime / 60).ToString("00") + ":" + Mathf.FloorToInt(gameplayTime % 60).ToString("00"), DGUI.HAlign.LEFT);
+		DGUI.Label(10, 6.5f - yOffset, 20, 3, Mathf.FloorToInt(playTime / 60).ToString("00") + ":" + Mathf.FloorToInt(playTime % 60).ToString("00"), DGUI.HAlign.LEFT);
 		DGUI.Label(10, 8 - yOffset, 20, 3, "©" + totalScore.ToString(), DGUI.HAlign.LEFT);
 		DGUI.Label(10, 9.5f - yOffset, 20, 3, deadZombiesByMe.ToString(), DGUI.HAlign.LEFT);
 
