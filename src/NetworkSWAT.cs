@@ -108,20 +108,20 @@ public class NetworkSWAT : Photon.MonoBehaviour
 		LevelManager.instance.outfits = (Material[])outfits.Clone();
 		if (LevelManager.instance.isSinglePlayer)
 		{
-			t = base.transform.FindChild("FPS").FindChild("Player");
+			t = transform.FindChild("FPS").FindChild("Player");
 			PlayerManager.AddPlayer(PhotonNetwork.player.ID, t, null, string.Empty);
-			UnityEngine.Object.DestroyImmediate(base.transform.FindChild("SWAT").gameObject);
-			UnityEngine.Object.DestroyImmediate(base.GetComponent<WalkieTalkie>());
-			UnityEngine.Object.DestroyImmediate(base.GetComponent<PhotonView>());
-			UnityEngine.Object.DestroyImmediate(base.GetComponent<NetworkSWAT>());
+			UnityEngine.Object.DestroyImmediate(transform.FindChild("SWAT").gameObject);
+			UnityEngine.Object.DestroyImmediate(GetComponent<WalkieTalkie>());
+			UnityEngine.Object.DestroyImmediate(GetComponent<PhotonView>());
+			UnityEngine.Object.DestroyImmediate(GetComponent<NetworkSWAT>());
 			return;
 		}
-		base.gameObject.name += photonView.viewID;
+		gameObject.name += photonView.viewID;
 		if (!photonView.isMine)
 		{
-			UnityEngine.Object.DestroyImmediate(base.transform.FindChild("FPS").gameObject);
-			UnityEngine.Object.DestroyImmediate(base.GetComponent<TeamManager>());
-			t = base.transform.FindChild("SWAT");
+			UnityEngine.Object.DestroyImmediate(transform.FindChild("FPS").gameObject);
+			UnityEngine.Object.DestroyImmediate(GetComponent<TeamManager>());
+			t = transform.FindChild("SWAT");
 			if (photonView.owner != null)
 			{
 				PlayerManager.AddPlayer(photonView.ownerId, t, this, photonView.owner.name);
@@ -139,8 +139,8 @@ public class NetworkSWAT : Photon.MonoBehaviour
 		else
 		{
 			pView = photonView;
-			UnityEngine.Object.DestroyImmediate(base.transform.FindChild("SWAT").gameObject);
-			t = base.transform.FindChild("FPS").FindChild("Player");
+			UnityEngine.Object.DestroyImmediate(transform.FindChild("SWAT").gameObject);
+			t = transform.FindChild("FPS").FindChild("Player");
 			PlayerManager.AddPlayer(photonView.ownerId, t, this, photonView.owner.name);
 			control = t.GetComponent<InputControl>();
 			ironSight = t.GetComponent<Ironsights>();
@@ -195,19 +195,19 @@ public class NetworkSWAT : Photon.MonoBehaviour
 			reaction = false;
 			stream.SendNext(weapons.currentWeapon);
 			stream.SendNext(fpsPlayer.hitPoints);
-			stream.SendNext(weapons.currentWeapon == 15);
+			stream.SendNext(weapons.currentWeapon == Constants.KnifeWeaponId);
 			return;
 		}
 		correctPlayerPos = (Vector3)stream.ReceiveNext();
 		correctPlayerRot = (Quaternion)stream.ReceiveNext() * Quaternion.Euler(0f, -15f, 0f);
 		aimTo = (float)stream.ReceiveNext();
 		state = (int)stream.ReceiveNext();
-		float num = (float)stream.ReceiveNext();
-		float num2 = (float)stream.ReceiveNext();
-		direction = new Vector2(num, num2);
+		float moveX = (float)stream.ReceiveNext();
+		float moveY = (float)stream.ReceiveNext();
+		direction = new Vector2(moveX, moveY);
 		if (state == 1)
 		{
-			speed = Mathf.Clamp(Mathf.Sqrt(num * num + num2 * num2), 0.4f, 1.2f);
+			speed = Mathf.Clamp(Mathf.Sqrt(moveX * moveX + moveY * moveY), 0.4f, 1.2f);
 		}
 		else
 		{
@@ -233,8 +233,8 @@ public class NetworkSWAT : Photon.MonoBehaviour
 		health = (float)stream.ReceiveNext();
 		if (!isDead && animator != null && animator.isInitialized)
 		{
-			animator.SetFloat(SWATAnimStates.vx, num);
-			animator.SetFloat(SWATAnimStates.vy, num2);
+			animator.SetFloat(SWATAnimStates.vx, moveX);
+			animator.SetFloat(SWATAnimStates.vy, moveY);
 			animator.SetBool(SWATAnimStates.rifle_fire, fire);
 			animator.SetBool(SWATAnimStates.reload, reloading);
 			if (reaction)
@@ -259,20 +259,20 @@ public class NetworkSWAT : Photon.MonoBehaviour
 			if (animator != null && animator.isInitialized)
 			{
 				animator.SetBool(SWATAnimStates.death, isDead);
-				bool @bool = animator.GetBool(SWATAnimStates.knife);
-				if (Vector3.Distance(base.transform.position, correctPlayerPos) > 5f)
+				bool holdsKnife = animator.GetBool(SWATAnimStates.knife);
+				if (Vector3.Distance(transform.position, correctPlayerPos) > 5f)
 				{
-					base.transform.position = correctPlayerPos;
+					transform.position = correctPlayerPos;
 				}
-				base.transform.position = Vector3.Lerp(base.transform.position, correctPlayerPos, Time.deltaTime * 5f);
-				base.transform.rotation = Quaternion.Slerp(base.transform.rotation, correctPlayerRot, Time.deltaTime * 5f);
+				transform.position = Vector3.Lerp(transform.position, correctPlayerPos, Time.deltaTime * 5f);
+				transform.rotation = Quaternion.Slerp(transform.rotation, correctPlayerRot, Time.deltaTime * 5f);
 				if (isDead)
 				{
 					aimTo = 0.3f;
 				}
 				aim = Mathf.Lerp(aim, aimTo, Time.deltaTime * 4f);
 				animator.SetFloat(SWATAnimStates.aim, aim - 0.1f);
-				if (reloading || @bool || Time.time < lastReaction + 2f || isDead)
+				if (reloading || holdsKnife || Time.time < lastReaction + 2f || isDead)
 				{
 					weapon.localRotation = Quaternion.identity;
 				}
@@ -280,12 +280,12 @@ public class NetworkSWAT : Photon.MonoBehaviour
 				{
 					weapon.LookAt(leftWeaponPos);
 				}
-				float num = Mathf.Clamp(Mathf.DeltaAngle(t.eulerAngles.y, correctPlayerRot.eulerAngles.y), -20f, 20f);
-				if (Mathf.Abs(num) > 1f && direction.magnitude < 0.05f)
+				float turnAngle = Mathf.Clamp(Mathf.DeltaAngle(t.eulerAngles.y, correctPlayerRot.eulerAngles.y), -20f, 20f);
+				if (Mathf.Abs(turnAngle) > 1f && direction.magnitude < 0.05f)
 				{
-					animator.SetFloat(SWATAnimStates.vx, Mathf.SmoothStep(animator.GetFloat(SWATAnimStates.vx), Mathf.Clamp(num / 5f, -1f, 1f), Time.deltaTime * 4f));
+					animator.SetFloat(SWATAnimStates.vx, Mathf.SmoothStep(animator.GetFloat(SWATAnimStates.vx), Mathf.Clamp(turnAngle / 5f, -1f, 1f), Time.deltaTime * 4f));
 					animator.SetInteger(SWATAnimStates.state, 1);
-					animator.speed = Mathf.Abs(num) / 20f;
+					animator.speed = Mathf.Abs(turnAngle) / 20f;
 				}
 				else
 				{
@@ -296,28 +296,28 @@ public class NetworkSWAT : Photon.MonoBehaviour
 				{
 					vCam = Camera.main;
 				}
-				Transform transform = vCam.transform;
-				Vector3 position = transform.position;
-				Vector3 vector = pName.position - transform.position;
-				Vector3 b = transform.position - pName.position;
-				b.x = (b.z = 0f);
-				pName.LookAt(transform.position - b);
-				pName.rotation = transform.rotation;
-				float num2 = 1f;
-				if (Physics.Raycast(position, t.position + Vector3.up * 2.75f - position, Vector3.Distance(t.position + Vector3.up * 2.75f, position), 1024))
+				Transform camTransform = vCam.transform;
+				Vector3 camPosition = camTransform.position;
+				Vector3 toName = pName.position - camTransform.position;
+				Vector3 heightOffset = camTransform.position - pName.position;
+				heightOffset.x = heightOffset.z = 0f;
+				pName.LookAt(camTransform.position - heightOffset);
+				pName.rotation = camTransform.rotation;
+				float nameVisibility = 1f;
+				if (Physics.Raycast(camPosition, t.position + Vector3.up * 2.75f - camPosition, Vector3.Distance(t.position + Vector3.up * 2.75f, camPosition), 1024))
 				{
-					num2 = 0f;
+					nameVisibility = 0f;
 				}
-				bool flag = false;
+				bool isEnemy = false;
 				if (PlayerManager.GetMySelf != null)
 				{
-					flag = (PlayerManager.GetMySelf.team != PlayerManager.GetTeam(photonView.ownerId) || (PlayerManager.GetMySelf.team == PlayerManager.GetTeam(photonView.ownerId) && LevelManager.instance.gameMode == GameMode.Deathmatch));
+					isEnemy = PlayerManager.GetMySelf.team != PlayerManager.GetTeam(photonView.ownerId) || (PlayerManager.GetMySelf.team == PlayerManager.GetTeam(photonView.ownerId) && LevelManager.instance.gameMode == GameMode.Deathmatch);
 				}
-				pNameMaterial.color = ((!flag) ? new Color(0f, 0.9f, 0f, 0.7f) : new Color(1f, 0f, 0f, 0.7f));
-				pName.localScale = Vector3.Lerp(pName.localScale, Vector3.one * (num2 * Mathf.Clamp(vector.magnitude / 12f, 0.5f, 1.5f)), Time.deltaTime * 16f);
-				if (fire && !@bool && !isDead)
+				pNameMaterial.color = isEnemy ? new Color(1f, 0f, 0f, 0.7f) : new Color(0f, 0.9f, 0f, 0.7f);
+				pName.localScale = Vector3.Lerp(pName.localScale, Vector3.one * (nameVisibility * Mathf.Clamp(toName.magnitude / 12f, 0.5f, 1.5f)), Time.deltaTime * 16f);
+				if (fire && !holdsKnife && !isDead)
 				{
-					flash.localRotation = Quaternion.Euler(0f, 0f, (float)((int)(Time.time * 360f * Time.deltaTime * 77f / 17f) * 17 % 360));
+					flash.localRotation = Quaternion.Euler(0f, 0f, (int)(Time.time * 360f * Time.deltaTime * 77f / 17f) * 17 % 360);
 					flash.localScale = Vector3.one * UnityEngine.Random.Range(0.3f, 2f);
 					flash.GetComponent<Renderer>().enabled = (UnityEngine.Random.Range(1, 10) > 5);
 				}
@@ -374,8 +374,7 @@ public class NetworkSWAT : Photon.MonoBehaviour
 	{
 		if (LevelManager.instance.gameMode != GameMode.ZombieInfection)
 		{
-			bool flag = GetComponentInChildren<FPSPlayer>().ApplyDamage(damage, id, team);
-			if (flag)
+			if (GetComponentInChildren<FPSPlayer>().ApplyDamage(damage, id, team))
 			{
 				if (LevelManager.instance.gameMode == GameMode.Deathmatch)
 				{
@@ -393,8 +392,7 @@ public class NetworkSWAT : Photon.MonoBehaviour
 		}
 		else if (PlayerManager.GetTeam(PhotonNetwork.player.ID) == Team.Red)
 		{
-			bool flag2 = GetComponentInChildren<FPSPlayer>().ApplyDamage(damage / 8f, id, team);
-			if (flag2)
+			if (GetComponentInChildren<FPSPlayer>().ApplyDamage(damage / 8f, id, team))
 			{
 				if (PlayerManager.GetTeam(PhotonNetwork.player.ID) == Team.Red)
 				{
@@ -408,12 +406,12 @@ public class NetworkSWAT : Photon.MonoBehaviour
 		}
 		else
 		{
-			LevelManager.instance.AddScore(id, 50f, false);
+			LevelManager.instance.AddScore(id, Constants.InfectionScore, false);
 			LevelManager.instance.AssignToTeam(Team.Red, false);
 			LevelManager.instance.CheckTeams();
 			LevelManager.instance.playerWeapons.DropWeapons();
 		}
-		LevelManager.instance.AddScore(id, damage * 0.032f, LevelManager.instance.fpsPlayer.hitPoints < 1f);
+		LevelManager.instance.AddScore(id, damage * Constants.CharacterDamageScore, LevelManager.instance.fpsPlayer.hitPoints < 1f);
 	}
 
 	[PunRPC]
@@ -430,7 +428,7 @@ public class NetworkSWAT : Photon.MonoBehaviour
 		{
 			dying = false;
 			correctPlayerPos = position;
-			base.transform.position = position;
+			transform.position = position;
 		}
 	}
 
@@ -440,15 +438,15 @@ public class NetworkSWAT : Photon.MonoBehaviour
 		if (Time.time > lastBlood + nextBlood)
 		{
 			lastBlood = Time.time;
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(blood, point, Quaternion.identity);
-			UnityEngine.Object.Destroy(gameObject, 2f);
+			GameObject bloodEffect = (GameObject)UnityEngine.Object.Instantiate(blood, point, Quaternion.identity);
+			UnityEngine.Object.Destroy(bloodEffect, 2f);
 			if (isLocal && isHeadshot && Time.time > nextSlowMotion)
 			{
 				nextSlowMotion = Time.time + UnityEngine.Random.Range(15, 22);
-				gameObject.GetComponent<ParticleSystem>().startDelay = Vector3.Distance(Camera.main.transform.position, point) / 2f;
-				GameObject gameObject2 = UnityEngine.Object.Instantiate((GameObject)Resources.Load("SlowMotionCamera"));
-				gameObject2.transform.position = point + normal * 1.25f;
-				gameObject2.transform.forward = -normal;
+				bloodEffect.GetComponent<ParticleSystem>().startDelay = Vector3.Distance(Camera.main.transform.position, point) / 2f;
+				GameObject slowMotionCamera = UnityEngine.Object.Instantiate((GameObject)Resources.Load("SlowMotionCamera"));
+				slowMotionCamera.transform.position = point + normal * 1.25f;
+				slowMotionCamera.transform.forward = -normal;
 			}
 		}
 	}
@@ -464,12 +462,12 @@ public class NetworkSWAT : Photon.MonoBehaviour
 				animator.SetBool(SWATAnimStates.death, true);
 				return;
 			}
-			CreateRagdoll component = (UnityEngine.Object.Instantiate(deathPrefab, base.transform.position, base.transform.rotation) as GameObject).GetComponent<CreateRagdoll>();
-			component.targetCharacter = t;
-			component.hitDirection = direction;
-			component.hitLimb = limb;
-			component.force = force;
-			component.Instantiate(outfit, flag);
+			CreateRagdoll ragdoll = (UnityEngine.Object.Instantiate(deathPrefab, transform.position, transform.rotation) as GameObject).GetComponent<CreateRagdoll>();
+			ragdoll.targetCharacter = t;
+			ragdoll.hitDirection = direction;
+			ragdoll.hitLimb = limb;
+			ragdoll.force = force;
+			ragdoll.Instantiate(outfit, flag);
 			ToggleBody(false, correctPlayerPos);
 		}
 	}
@@ -496,10 +494,10 @@ public class NetworkSWAT : Photon.MonoBehaviour
 				meshRenderers[i].material = outfits[outfit];
 			}
 		}
-		LightBulbs componentInChildren = GetComponentInChildren<LightBulbs>();
-		if (componentInChildren != null)
+		LightBulbs lightBulbs = GetComponentInChildren<LightBulbs>();
+		if (lightBulbs != null)
 		{
-			componentInChildren.GetAffectedMaterials();
+			lightBulbs.GetAffectedMaterials();
 		}
 	}
 
@@ -520,10 +518,10 @@ public class NetworkSWAT : Photon.MonoBehaviour
 
 	private void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
 	{
-		if (photonView.owner == null && base.gameObject != null)
+		if (photonView.owner == null && gameObject != null)
 		{
 			photonView.ownerId = PhotonNetwork.player.ID;
-			PhotonNetwork.Destroy(base.gameObject);
+			PhotonNetwork.Destroy(gameObject);
 		}
 	}
 
@@ -532,7 +530,7 @@ public class NetworkSWAT : Photon.MonoBehaviour
 		if (photonView.owner == null)
 		{
 			photonView.ownerId = PhotonNetwork.player.ID;
-			PhotonNetwork.Destroy(base.gameObject);
+			PhotonNetwork.Destroy(gameObject);
 		}
 	}
 }
