@@ -184,7 +184,7 @@ public class FPSPlayer : MonoBehaviour
         Physics.IgnoreLayerCollision(8, 10);
         Physics.IgnoreLayerCollision(8, 9);
 		
-		GameObject LevelLoadFadeTemp = (GameObject)Instantiate(levelLoadFadeObj);
+		GameObject LevelLoadFadeTemp = Instantiate(levelLoadFadeObj);
 		LevelLoadFadeTemp.GetComponent<LevelLoadFade>().FadeAndLoadLevel(Color.black, 2,true);
 		
 		// GUITexture positions are in viewport units, so (0.5, 0.5) is screen centre.
@@ -333,7 +333,7 @@ public class FPSPlayer : MonoBehaviour
                 pickUpBtnState = true;
 
             if (LevelManager.instance.isRepairing) {
-                if (Time.time > repairTimer + 0.35f) {
+                if (Time.time > repairTimer + Constants.RepairReticleTimeout) {
                     repairTimer = Time.time;
                     // Flips between entries 0 and 1 every 0.35 s, so repairReticle needs at least
                     // two textures.
@@ -443,22 +443,22 @@ public class FPSPlayer : MonoBehaviour
 
         switch (LevelManager.instance.gameMode) {
             case GameMode.CaptureTheFlag:
-                damageMultiplier = 0.5f;
+                damageMultiplier = Constants.DamageMultiplierCaptureTheFlag;
                 break;
             case GameMode.Deathmatch:
-                damageMultiplier = 0.5f;
+                damageMultiplier = Constants.DamageMultiplierDeathmatch;
                 break;
             case GameMode.HostageRescue:
-                damageMultiplier = 0.5f;
+                damageMultiplier = Constants.DamageMultiplierHostageRescue;
                 break;
             case GameMode.Survival:
-                damageMultiplier = 1f;
+                damageMultiplier = Constants.DamageMultiplierSurvival;
                 break;
             case GameMode.TeamDeathmatch:
-                damageMultiplier = 0.5f;
+                damageMultiplier = Constants.DamageMultiplierTeamDeathmatch;
                 break;
             case GameMode.ZombieInfection:
-                damageMultiplier = 0.4f;
+                damageMultiplier = Constants.DamageMultiplierZombieInfection;
                 break;
         }
 
@@ -479,7 +479,7 @@ public class FPSPlayer : MonoBehaviour
 		hitPoints = Mathf.Max(Mathf.Floor(hitPoints), 0);
         LevelManager.instance.CheckHealthPackButton();
 		
-		GameObject PainFadeTemp = (GameObject)Instantiate(painFadeObj);
+		GameObject PainFadeTemp = Instantiate(painFadeObj);
 		painFadeColor = PainColor;
 		// 2.5 damage gives alpha 0.5; 5 or more gives 1 or above.
 		painFadeColor.a = damage / 5f;
@@ -582,7 +582,7 @@ public class FPSPlayer : MonoBehaviour
 		FPSWalkerComponent.inputY = 0;
 		FPSWalkerComponent.cancelSprint = true;
 		
-		GameObject LevelLoadFadeTemp = (GameObject)Instantiate(levelLoadFadeObj);
+		GameObject LevelLoadFadeTemp = Instantiate(levelLoadFadeObj);
 		LevelLoadFadeTemp.GetComponent<LevelLoadFade>().FadeAndLoadLevel(Color.black, 2,false);
 
         LevelManager.instance.HideButtons();
