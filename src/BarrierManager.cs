@@ -79,9 +79,9 @@ public class BarrierManager : MonoBehaviour
 		{
 			// Repair adds 40 health per second, so a full repair from 0 takes 2.5 seconds; each
 			// piece restored adds score.
-			if (SetBarrierHealth(Mathf.Clamp(barrierHealth + Time.deltaTime * 40f, 0f, 100f)))
+			if (SetBarrierHealth(Mathf.Clamp(barrierHealth + Time.deltaTime * Constants.RepairSpeed, 0f, 100f)))
 			{
-				LevelManager.instance.ScoreUpdate(10f, 0);
+				LevelManager.instance.ScoreUpdate(Constants.BarrierRepairScore, 0);
 			}
 		}
 		
@@ -348,8 +348,8 @@ public class BarrierManager : MonoBehaviour
 
 	Vector3 StrToVec3 (string data)
 	{
-		string[] b = data.Split(separator: new char[] {','});
-		Vector3 output = new Vector3(float.Parse(b[0]), float.Parse(b[1]), float.Parse(b[2]));
+		string[] parts = data.Split(new char[] {','});
+		Vector3 output = new Vector3(float.Parse(parts[0]), float.Parse(parts[1]), float.Parse(parts[2]));
 		return output;
 	}
 
