@@ -24,7 +24,7 @@ public class FirstAidKitManager : MonoBehaviour
 		if (LevelManager.instance.isSinglePlayer || (!LevelManager.instance.isSinglePlayer && LevelManager.instance.IsMasterClient()))
 		{
 			disappearTimer += Time.deltaTime;
-			if (disappearTimer > 15f)
+			if (disappearTimer > Constants.FirstAidKitDisappearTimeout)
 			{
 				if (LevelManager.instance.isSinglePlayer)
 				{
