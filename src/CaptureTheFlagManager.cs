@@ -38,7 +38,7 @@ public class CaptureTheFlagManager : LevelManager, IGUI
     {
 	if ( IsMasterClient() ) 
         {
-	    SetStateEnd(15f);
+	    SetStateEnd(Constants.WarmUpTimeout);
 	}
 
 	PlayerManager.GetPlayer(PhotonNetwork.player.ID).alive = true;
@@ -68,7 +68,7 @@ public class CaptureTheFlagManager : LevelManager, IGUI
 
 	    if ( levelState == LevelState.WarmUp ) 
             {
-		SetStateEnd(600f);
+		SetStateEnd(Constants.CaptureTheFlagTimeout);
 		NetworkManager.CallRPCOthers("StartGame");
 		LevelManager.instance.StartGame();
 	    }
@@ -113,7 +113,7 @@ public class CaptureTheFlagManager : LevelManager, IGUI
                 break;
         }
 
-        if( wins >= 1 ) 
+        if( wins >= Constants.CaptureTheFlagScoreLimit ) 
         {
             NetworkManager.CallRPCOthers("EndGame", (byte)team, -1);
             LevelManager.instance.EndGame((byte)team, -1);

@@ -32,7 +32,7 @@ public class DeathmatchManager : LevelManager, IGUI {
 
         // Only the master client sets the round timer: 15 for warm-up here, then 480 for the match
         // once warm-up runs out.
-        if (IsMasterClient()) { SetStateEnd(15); }
+        if (IsMasterClient()) { SetStateEnd(Constants.WarmUpTimeout); }
 
         PlayerManager.GetPlayer( PhotonNetwork.player.ID ).alive = true;
 
@@ -59,7 +59,7 @@ public class DeathmatchManager : LevelManager, IGUI {
                 }
 
                 // The winner gets 400 extra score before the end is broadcast.
-                LevelManager.instance.AddScore(winner.ID,400,false);
+                LevelManager.instance.AddScore(winner.ID,Constants.DeathmatchWinScore,false);
                 // This game is over
                 NetworkManager.CallRPCOthers("EndGame", new object[]{(byte)0, winner.ID});
                 LevelManager.instance.EndGame(0, winner.ID);
@@ -67,7 +67,7 @@ public class DeathmatchManager : LevelManager, IGUI {
 
             if ( levelState == LevelState.WarmUp ) {
                 // BEGINNING the game
-                SetStateEnd(480);
+                SetStateEnd(Constants.DeathmatchTimeout);
 
                 NetworkManager.CallRPCOthers("StartGame", new object[] {});
                 LevelManager.instance.StartGame();

@@ -140,7 +140,7 @@ public class FlagManager : MonoBehaviour, IGUI
 		if(PhotonNetwork.isMasterClient)
 		{
 			if(carryingPlayer != null)
-				LevelManager.instance.AddScore(carryingPlayer.photonView.owner.ID, 50f, false);
+				LevelManager.instance.AddScore(carryingPlayer.photonView.owner.ID, Constants.CaptureTheFlagReturnScore, false);
 			
 			myPhotonView.RPC("OnReturn", PhotonTargets.AllBuffered);
 		}
@@ -149,7 +149,7 @@ public class FlagManager : MonoBehaviour, IGUI
 	{
 		if(PhotonNetwork.isMasterClient)
 		{
-			LevelManager.instance.AddScore(carryingPlayer.photonView.owner.ID, 200f, false);
+			LevelManager.instance.AddScore(carryingPlayer.photonView.owner.ID, Constants.CaptureTheFlagCaptureScore, false);
 
 			
 			myPhotonView.RPC("OnCapture", PhotonTargets.AllBuffered, (int)flagTeam);

@@ -23,7 +23,7 @@ public class GameLogManager : MonoBehaviour, IGUI
 	}
 	void Update()
 	{
-		if(Time.time - lastDeleted > Mathf.Clamp(4f / (gameLogText.Length + 1), 2f, 3f))
+		if(Time.time - lastDeleted > Mathf.Clamp(4f / (gameLogText.Length + 1), Constants.GameLogDeleteLineFrequency, Constants.GameLogTimeout))
 		{
 			if(gameLogText.Length > 0)
 			{

@@ -104,15 +104,15 @@ public class HostageManager : MonoBehaviour, IGUI
 	{
 		if(myPhotonView.isMine)
 		{
-			if(remainingDistance <= 6f && Mathf.Approximately(currentAgentState, 1f))
+			if(remainingDistance <= Constants.HostageStopLimit && Mathf.Approximately(currentAgentState, 1f))
 			{
 				ToggleAgent(false);
 			}
-			else if(remainingDistance >= 6f && remainingDistance < 400f && Mathf.Approximately(currentAgentState, 0.5f))
+			else if(remainingDistance >= Constants.HostageStopLimit && remainingDistance < Constants.HostageFollowLimit && Mathf.Approximately(currentAgentState, 0.5f))
 			{
 				ToggleAgent(true);
 			}
-			else if(remainingDistance >= 400f && Mathf.Approximately(currentAgentState, 1f))
+			else if(remainingDistance >= Constants.HostageFollowLimit && Mathf.Approximately(currentAgentState, 1f))
 			{
 				ToggleAgent(false);
 			}
@@ -203,7 +203,7 @@ public class HostageManager : MonoBehaviour, IGUI
 	{
 		if(PhotonNetwork.isMasterClient && carryingPlayer != null)
 		{
-			LevelManager.instance.AddScore(carryingPlayer.photonView.owner.ID, 350f, false);
+			LevelManager.instance.AddScore(carryingPlayer.photonView.owner.ID, Constants.HostageRescueScore, false);
 			myPhotonView.RPC("OnCapture", PhotonTargets.AllBuffered);
 			HostageRescueManager.me.Score(GetOtherTeam(hostageTeam));
 		}
@@ -313,7 +313,7 @@ public class HostageManager : MonoBehaviour, IGUI
 	void UpdateTargetLocation()
 	{
 		playerLocationCheckTimer += Time.deltaTime;
-		if(playerLocationCheckTimer >= 2f)
+		if(playerLocationCheckTimer >= Constants.PlayerLocationCheckTimeout)
 		{
 			playerLocationCheckTimer = 0f;
 			

@@ -62,7 +62,7 @@ public class HostageRescueManager : LevelManager, IGUI {
         // networked hostage rather than one per client.
         if (IsMasterClient()) {
 
-            SetStateEnd(15);
+            SetStateEnd(Constants.WarmUpTimeout);
             // Instatiate a hostage at a random spawn point.
             int randomNumber = Random.Range(0, spawnPoints.Count);
             // Random.Range with ints excludes the upper bound, so the index always falls inside
@@ -85,13 +85,13 @@ public class HostageRescueManager : LevelManager, IGUI {
             // not also ended in the same frame.
             if ( levelState == LevelState.PlayingWave ) {
                 // This game is over
-                NetworkManager.CallRPCOthers("EndGame", new object[]{(byte)1, -1});
-                LevelManager.instance.EndGame(1, -1);
+                NetworkManager.CallRPCOthers("EndGame", new object[]{(byte)Team.Red, -1});
+                LevelManager.instance.EndGame((byte)Team.Red, -1);
             }
 
             if ( levelState == LevelState.WarmUp ) {
                 // BEGINNING the game
-                SetStateEnd(600);
+                SetStateEnd(Constants.HostageRescueTimeout);
 
                 // Match length is 600 here, against 15 for warm-up.
                 NetworkManager.CallRPCOthers("StartGame", new object[] {});
@@ -148,7 +148,7 @@ public class HostageRescueManager : LevelManager, IGUI {
 
         // With a threshold of 1 the first point decides the match: winsRed going from 0 to 1 ends
         // the game.
-        if( teamPoints >= 1 ) {
+        if( teamPoints >= Constants.HostageRescueScoreLimit ) {
             // This game is over
             NetworkManager.CallRPCOthers("EndGame", new object[]{(byte)team, -1});
             // The team is cast to byte as the EndGame result code, so Team values have to fit in a

@@ -46,7 +46,7 @@ public class TeamDeathmatchManager : LevelManager, IGUI
 	{
 		if (IsMasterClient())
 		{
-			SetStateEnd (15f);
+			SetStateEnd (Constants.WarmUpTimeout);
 		}
 		
 		PlayerManager.GetPlayer(PhotonNetwork.player.ID).alive = true;
@@ -82,7 +82,7 @@ public class TeamDeathmatchManager : LevelManager, IGUI
 					{
 						// Every member of the winning team gets 400 bonus points, including
 						// members with zero kills.
-						if (player.Value.team == Team.Blue) LevelManager.instance.AddScore (player.Value.ID, 400f, false);
+						if (player.Value.team == Team.Blue) LevelManager.instance.AddScore (player.Value.ID, Constants.TeamDeathmatchWinScore, false);
 					}
 				}
 				else if (redScore > blueScore)
@@ -90,7 +90,7 @@ public class TeamDeathmatchManager : LevelManager, IGUI
 					winningTeam = Team.Red;
 					foreach (var player in PlayerManager.me.playerData)
 					{
-						if (player.Value.team == Team.Red) LevelManager.instance.AddScore (player.Value.ID, 400f, false);
+						if (player.Value.team == Team.Red) LevelManager.instance.AddScore (player.Value.ID, Constants.TeamDeathmatchWinScore, false);
 					}
 				}
 				else
@@ -106,8 +106,7 @@ public class TeamDeathmatchManager : LevelManager, IGUI
 			if (levelState == LevelState.WarmUp)
 			{
 				// The timed round lasts 8 minutes (60 * 8 = 480 seconds).
-				int time = 60 * 8;
-				SetStateEnd(time);
+				SetStateEnd(Constants.TeamDeathmatchTimeout);
 				NetworkManager.CallRPCOthers("StartGame");
 				LevelManager.instance.StartGame();
 			}

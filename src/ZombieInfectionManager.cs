@@ -39,7 +39,7 @@ public class ZombieInfectionManager : LevelManager, IGUI
 	{
 		if (IsMasterClient())
 		{
-			SetStateEnd (15f);
+			SetStateEnd (Constants.WarmUpTimeout);
 		}
 		
 		PlayerManager.GetPlayer(PhotonNetwork.player.ID).alive = true;
@@ -70,8 +70,7 @@ public class ZombieInfectionManager : LevelManager, IGUI
 			else if (levelState == LevelState.WarmUp)
 			{
 				// The infection round lasts 10 minutes (60 * 10 = 600 seconds).
-				int time = 60 * 10;
-				SetStateEnd(time);
+				SetStateEnd(Constants.ZombieInfectionTimeout);
 				NetworkManager.CallRPCOthers("StartGame");
 				LevelManager.instance.StartGame();
 			}
