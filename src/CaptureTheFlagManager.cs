@@ -53,17 +53,17 @@ public class CaptureTheFlagManager : LevelManager, IGUI
             {
 		int wRed = winsRed;
 		int wBlue = winsBlue;
-		Team a = Team.None;
+		Team winner = Team.None;
 		if(wRed > wBlue) {
-			a = Team.Red;
+			winner = Team.Red;
 		} else if(wBlue > wRed) {
-			a = Team.Blue;
+			winner = Team.Blue;
 		} else {
-			a = Team.None;
+			winner = Team.None;
 		}
 
-		NetworkManager.CallRPCOthers("EndGame",(byte)a,-1);
-	        LevelManager.instance.EndGame((byte)a,-1);
+		NetworkManager.CallRPCOthers("EndGame",(byte)winner,-1);
+	        LevelManager.instance.EndGame((byte)winner,-1);
 	    } 
 
 	    if ( levelState == LevelState.WarmUp ) 
