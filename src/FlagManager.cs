@@ -194,9 +194,9 @@ public class FlagManager : MonoBehaviour, IGUI
 	}
 	#region actions
 	[PunRPC]
-	void OnPickup(int viewId, int f)
+	void OnPickup(int viewId, int flagTeamId)
 	{
-		if(f != (int)flagTeam)
+		if(flagTeamId != (int)flagTeam)
 			return;
 		
 		PhotonView pv = PhotonView.Find(viewId);
@@ -221,9 +221,9 @@ public class FlagManager : MonoBehaviour, IGUI
 	}
 
 	[PunRPC]
-	void OnDrop(Vector3 position, int f)
+	void OnDrop(Vector3 position, int flagTeamId)
 	{
-		if(f != (int)flagTeam)
+		if(flagTeamId != (int)flagTeam)
 			return;
 		
 		GameLogManager.me.AddText(TeamManager.GetPlayerNameWithColor(carryingPlayer.photonView.owner.name, PlayerManager.GetPlayer(carryingPlayer.photonView.ownerId).team) + " dropped the " + TeamManager.GetTeamNameWithColor(flagTeam) + " flag");
@@ -247,9 +247,9 @@ public class FlagManager : MonoBehaviour, IGUI
 		transform.rotation = homeRotation;
 	}
 	[PunRPC]
-	void OnCapture(int f)
+	void OnCapture(int flagTeamId)
 	{
-		if(f != (int)flagTeam)
+		if(flagTeamId != (int)flagTeam)
 			return;
 		
 		GameLogManager.me.AddText(TeamManager.GetPlayerNameWithColor(carryingPlayer.photonView.owner.name, PlayerManager.GetPlayer(carryingPlayer.photonView.ownerId).team) + " captured the " + TeamManager.GetTeamNameWithColor(flagTeam) + " flag");
