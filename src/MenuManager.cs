@@ -632,8 +632,8 @@ public class MenuManager : MonoBehaviour, IGUI
 	/// </summary>
 	Vector2 ScrollSpeed()
 	{
-		Vector2 test = deltaPosition.normalized * (deltaPosition.magnitude / new Vector2(Screen.width, Screen.height).magnitude) / Mathf.Max(Time.deltaTime, 0.05f) * 75;
-		return new Vector2(-test.x, test.y);
+		Vector2 speed = deltaPosition.normalized * (deltaPosition.magnitude / new Vector2(Screen.width, Screen.height).magnitude) / Mathf.Max(Time.deltaTime, 0.05f) * 75;
+		return new Vector2(-speed.x, speed.y);
 	}
 	// End Region: Update, OnTouchUp, OnTouchDown, OnTouch, 
 	
