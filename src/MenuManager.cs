@@ -202,10 +202,10 @@ public class MenuManager : MonoBehaviour, IGUI
 		isJoystickOn = PlayerPrefs.GetInt("IsJoystickOn", 0) == 1 ? false : true;
 		isJoystickOnPrev = !isJoystickOn;	
 		
-		if (!PlayerPrefs.HasKey("Sensitivity")) {PlayerPrefs.SetFloat("Sensitivity", 2.0f); }
-		sensitivity = PlayerPrefs.GetFloat("Sensitivity", 2.0f);
+		if (!PlayerPrefs.HasKey("Sensitivity")) {PlayerPrefs.SetFloat("Sensitivity", Constants.DefaultSensitivitySetting); }
+		sensitivity = PlayerPrefs.GetFloat("Sensitivity", Constants.DefaultSensitivitySetting);
 		
-		if (!PlayerPrefs.HasKey("GraphicsSetting")) {PlayerPrefs.SetInt("GraphicsSetting", 1); }
+		if (!PlayerPrefs.HasKey("GraphicsSetting")) {PlayerPrefs.SetInt("GraphicsSetting", Constants.DefaultGraphicsSetting); }
 		graphicsSetting = PlayerPrefs.GetInt("GraphicsSetting");
 		graphicsSettingPrev = graphicsSetting;
 		// Indexes QualitySettings levels directly: 0, 1 and 2 match LOW, MID and HIGH only if the
@@ -617,7 +617,7 @@ public class MenuManager : MonoBehaviour, IGUI
 		
 		// The drag threshold compares squared pixels against a width-based value. On a 1920-wide
 		// screen that is 38.4 px², so a move of about 6.2 px in one frame marks a scroll.
-		if (scrollType == ScrollType.Mode && deltaPosition.sqrMagnitude > 0.02f * Screen.width)
+		if (scrollType == ScrollType.Mode && deltaPosition.sqrMagnitude > Constants.MinScrollSpeedMultiplier * Screen.width)
 		{
 			isModeScrolling = true;
 		}
@@ -830,7 +830,7 @@ public class MenuManager : MonoBehaviour, IGUI
 		GUI.Label(new Rect(DGUI.GridWidth * 4, DGUI.GridHeight * 13, DGUI.GridWidth * 14, DGUI.GridHeight * 2), "SENSITIVITY");
 		// Sensitivity is limited to the range 0.25 to 5. It is saved only when BACK is pressed;
 		// Escape leaves without saving it.
-		sensitivity = GUI.HorizontalSlider(new Rect(DGUI.GridWidth * 21, DGUI.GridHeight * 13.5f, DGUI.GridWidth * 12, DGUI.GridHeight * 1f), sensitivity, 0.25f, 5.0f);
+		sensitivity = GUI.HorizontalSlider(new Rect(DGUI.GridWidth * 21, DGUI.GridHeight * 13.5f, DGUI.GridWidth * 12, DGUI.GridHeight * 1f), sensitivity, Constants.MinSensitivitySetting, Constants.MaxSensitivitySetting);
 
 		GUI.Label(new Rect(DGUI.GridWidth * 4, DGUI.GridHeight * 15, DGUI.GridWidth * 14, DGUI.GridHeight * 2), "GRAPHICS");
 		graphicsSetting = GUI.SelectionGrid(new Rect(DGUI.GridWidth * 21, DGUI.GridHeight * 15, DGUI.GridWidth * 12, DGUI.GridHeight * 2), graphicsSettingPrev, graphicsSettings,
@@ -992,7 +992,7 @@ public class MenuManager : MonoBehaviour, IGUI
 					PlayerPrefs.SetInt("LevelToBeLoaded", level);
 					// isVisible is false, so the room does not appear in lobby lists until
 					// ToggleRoom makes it visible after the join.
-					RoomOptions roomOptions = new RoomOptions() {cleanupCacheOnLeave = false, customRoomProperties = roomProperties, maxPlayers = 4, isOpen = true, isVisible = false, customRoomPropertiesForLobby = new[]{"level", "wave"}};
+					RoomOptions roomOptions = new RoomOptions() {cleanupCacheOnLeave = false, customRoomProperties = roomProperties, maxPlayers = Constants.SurvivalMaxPlayers, isOpen = true, isVisible = false, customRoomPropertiesForLobby = new[]{"level", "wave"}};
 					PhotonNetwork.CreateRoom(Utility.RandomRoomName(), roomOptions, TypedLobby.Default);
 				}	
 			}
@@ -1097,7 +1097,7 @@ public class MenuManager : MonoBehaviour, IGUI
 					int level = Random.Range(levelTextures.Length - 1, levelTextures.Length + newModeTextures.Length - 2);
 					roomProperties.Add("level", level);
 					PlayerPrefs.SetInt("LevelToBeLoaded", level);
-					RoomOptions roomOptions = new RoomOptions() {cleanupCacheOnLeave = false, customRoomProperties = roomProperties, maxPlayers = 12, isOpen = true, isVisible = false, customRoomPropertiesForLobby = new[]{"level", "wave"}};
+					RoomOptions roomOptions = new RoomOptions() {cleanupCacheOnLeave = false, customRoomProperties = roomProperties, maxPlayers = Constants.NewModesMaxPlayers, isOpen = true, isVisible = false, customRoomPropertiesForLobby = new[]{"level", "wave"}};
 					PhotonNetwork.CreateRoom(Utility.RandomRoomName(), roomOptions, TypedLobby.Default);
 				}
 			}
@@ -1371,7 +1371,7 @@ public class MenuManager : MonoBehaviour, IGUI
 		GUI.Label(new Rect(DGUI.GridWidth * 7.5f, i * DGUI.GridHeight * roomHeight + DGUI.GridHeight * 5.5f, DGUI.GridWidth * 8, DGUI.GridHeight * 2.5f), roomName);
 		GUI.skin.label.alignment = TextAnchor.MiddleCenter;
 		GUI.Label(new Rect(DGUI.GridWidth * 14, i * DGUI.GridHeight * roomHeight + DGUI.GridHeight * 5.5f, DGUI.GridWidth * 4, DGUI.GridHeight * 2.5f), wave.ToString());
-		GUI.Label(new Rect(DGUI.GridWidth * 18, i * DGUI.GridHeight * roomHeight + DGUI.GridHeight * 5.5f, DGUI.GridWidth * 4, DGUI.GridHeight * 2.5f), playerCount + "/" + 4);
+		GUI.Label(new Rect(DGUI.GridWidth * 18, i * DGUI.GridHeight * roomHeight + DGUI.GridHeight * 5.5f, DGUI.GridWidth * 4, DGUI.GridHeight * 2.5f), playerCount + "/" + Constants.SurvivalMaxPlayers);
 		GUI.skin.label.alignment = TextAnchor.MiddleLeft;
 		// A survival room whose wave exceeds the player's XP level shows a disabled "Low XP"
 		// button instead of Join.
@@ -1387,7 +1387,7 @@ public class MenuManager : MonoBehaviour, IGUI
 			skin.customStyles[5].fontSize = DGUI.FontSizeXXLarge;
 			// A full room (4 players) disables the button. GUI.enabled is restored afterwards so
 			// that later controls are not greyed out.
-			if (playerCount >= 4) GUI.enabled = false;
+			if (playerCount >= Constants.SurvivalMaxPlayers) GUI.enabled = false;
 			if (GUI.Button(new Rect(DGUI.GridWidth * 22.5f, i * DGUI.GridHeight * roomHeight + DGUI.GridHeight * 5.75f, DGUI.GridWidth * 6.5f, DGUI.GridHeight * 2), (hasPlayers ? "Join" : "Create"), (hasPlayers ? skin.customStyles[5] : skin.button)))
 			{
 				menuState = MenuState.Connecting;
@@ -1398,7 +1398,7 @@ public class MenuManager : MonoBehaviour, IGUI
 					roomProperties.Add("wave", wave);
 					roomProperties.Add("level", level);
 					
-					RoomOptions roomOptions = new RoomOptions() {cleanupCacheOnLeave = false, customRoomProperties = roomProperties, maxPlayers = 4, isOpen = true, isVisible = false, customRoomPropertiesForLobby = new[]{"level", "wave"}};
+					RoomOptions roomOptions = new RoomOptions() {cleanupCacheOnLeave = false, customRoomProperties = roomProperties, maxPlayers = Constants.SurvivalMaxPlayers, isOpen = true, isVisible = false, customRoomPropertiesForLobby = new[]{"level", "wave"}};
 					PhotonNetwork.CreateRoom(roomName, roomOptions, TypedLobby.Default);
 					// Gives the slot a new name after a create, so the next "Create" row for this
 					// level does not reuse a name that is now taken.
@@ -1427,11 +1427,11 @@ public class MenuManager : MonoBehaviour, IGUI
 		GUI.skin.label.fontSize = DGUI.FontSizeXXLarge;
 		GUI.Label(new Rect(DGUI.GridWidth * 7.5f, i * DGUI.GridHeight * roomHeight + DGUI.GridHeight * 5.5f, DGUI.GridWidth * 8, DGUI.GridHeight * 2.5f), roomName);
 		GUI.skin.label.alignment = TextAnchor.MiddleCenter;
-		GUI.Label(new Rect(DGUI.GridWidth * 18, i * DGUI.GridHeight * roomHeight + DGUI.GridHeight * 5.5f, DGUI.GridWidth * 4, DGUI.GridHeight * 2.5f), playerCount + "/" + 12);
+		GUI.Label(new Rect(DGUI.GridWidth * 18, i * DGUI.GridHeight * roomHeight + DGUI.GridHeight * 5.5f, DGUI.GridWidth * 4, DGUI.GridHeight * 2.5f), playerCount + "/" + Constants.NewModesMaxPlayers);
 		GUI.skin.label.alignment = TextAnchor.MiddleLeft;
 		bool hasPlayers = playerCount > 0;
 		skin.customStyles[5].fontSize = DGUI.FontSizeXXLarge;
-		if (playerCount >= 12) GUI.enabled = false;
+		if (playerCount >= Constants.NewModesMaxPlayers) GUI.enabled = false;
 		if (GUI.Button(new Rect(DGUI.GridWidth * 22.5f, i * DGUI.GridHeight * roomHeight + DGUI.GridHeight * 5.75f, DGUI.GridWidth * 6.5f, DGUI.GridHeight * 2), (hasPlayers ? "Join" : "Create"), (hasPlayers ? skin.customStyles[5] : skin.button)))
 		{
 			menuState = MenuState.Connecting;
@@ -1444,7 +1444,7 @@ public class MenuManager : MonoBehaviour, IGUI
 				// modeSelectionTextures.Length; the two agree only when those counts are equal.
 				roomProperties.Add("level", level + levelTextures.Length - 1);
 				
-				RoomOptions roomOptions = new RoomOptions() {cleanupCacheOnLeave = false, customRoomProperties = roomProperties, maxPlayers = 12, isOpen = true, isVisible = false, customRoomPropertiesForLobby = new[]{"level", "wave"}};
+				RoomOptions roomOptions = new RoomOptions() {cleanupCacheOnLeave = false, customRoomProperties = roomProperties, maxPlayers = Constants.NewModesMaxPlayers, isOpen = true, isVisible = false, customRoomPropertiesForLobby = new[]{"level", "wave"}};
 				PhotonNetwork.CreateRoom(roomName, roomOptions, TypedLobby.Default);
 				randomRoomNames[level] = Utility.RandomRoomName();
 			}
