@@ -244,10 +244,10 @@ public class MenuShopManager : MonoBehaviour, IGUI
             PlayerPrefs.SetInt("EquippedSecondaryShopIndex", 0);
 
         if (!PlayerPrefs.HasKey("EquippedPrimaryWeaponsIndex"))
-            PlayerPrefs.SetInt("EquippedPrimaryWeaponsIndex", 8);
+            PlayerPrefs.SetInt("EquippedPrimaryWeaponsIndex", Constants.DefaultPrimaryWeapon);
 
         if (!PlayerPrefs.HasKey("EquippedSecondaryWeaponsIndex"))
-            PlayerPrefs.SetInt("EquippedSecondaryWeaponsIndex", 12);
+            PlayerPrefs.SetInt("EquippedSecondaryWeaponsIndex", Constants.DefaultSecondaryWeapon);
 
         equippedPrimaryShopIndex = PlayerPrefs.GetInt("EquippedPrimaryShopIndex");
 
