@@ -42,27 +42,27 @@ public class AdNetAds : MonoBehaviour {
 			if(Event.current.type == EventType.Repaint) {
 				timer += Time.deltaTime;
 				
-				float f = (int)(timer / 4) / 4.0f;
-				pos = Mathf.Lerp(pos,f,Time.deltaTime * 8);	
+				float targetPos = (int)(timer / 4) / 4.0f;
+				pos = Mathf.Lerp(pos,targetPos,Time.deltaTime * 8);	
 			}
 			
 			GUI.depth = 10;
 			
 			int adHeight = (int)(Screen.height / 5.0f);
-			int adWidth = (int)(adHeight*4);
+			int adWidth = adHeight*4;
 			int adY = 0;
 			if(adPosition == AdPositions.TOP) {
 				adY = adHeight / 8;
 			} else if(adPosition == AdPositions.CENTER) {
-				adY = (int)(Screen.height - adHeight) / 2;
+				adY = (Screen.height - adHeight) / 2;
 			} else {
-				adY = (int)(Screen.height - adHeight - adHeight / 8);
+				adY = Screen.height - adHeight - adHeight / 8;
 			}
 			
-			GUI.DrawTextureWithTexCoords(new Rect((int)(Screen.width - adWidth) / 2,adY,adWidth,adHeight),adTexture, new Rect(0,0.75f - pos,1,0.25f));
+			GUI.DrawTextureWithTexCoords(new Rect((Screen.width - adWidth) / 2,adY,adWidth,adHeight),adTexture, new Rect(0,0.75f - pos,1,0.25f));
 			
 			GUI.depth = 9;
-			if(GUI.Button(new Rect((int)(Screen.width - adWidth) / 2,adY,adWidth,adHeight),string.Empty,cleanStyle)) {
+			if(GUI.Button(new Rect((Screen.width - adWidth) / 2,adY,adWidth,adHeight),string.Empty,cleanStyle)) {
 				StartCoroutine(LogClick(adData.DocumentElement.SelectSingleNode("adid").InnerText));
 				Application.OpenURL(adData.DocumentElement.SelectSingleNode("url").InnerText);
 			}
