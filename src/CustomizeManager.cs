@@ -40,7 +40,7 @@ public class CustomizeManager : MonoBehaviour, IGUI
 		for (int i = 0; i < isOwned.Length; i++)
 		{
 			// PKeyOutfits must have at least as many entries as outfits.
-			isOwned[i] = PlayerPrefs.GetInt(Strings.PKeyOutfits[i]) == 1 ? true : false;
+			isOwned[i] = PlayerPrefs.GetInt(Strings.PKeyOutfits[i]) == 1;
 		}
 		// Default name for the first start
 		if (!PlayerPrefs.HasKey("PlayerName"))
@@ -92,7 +92,7 @@ public class CustomizeManager : MonoBehaviour, IGUI
 			Application.LoadLevel("menu");
 		}
 		
-		((Renderer)meshRenderer).material.SetFloat("_Phase", Mathf.Clamp(Time.time - lastChange, 0f, 1f));
+		meshRenderer.material.SetFloat("_Phase", Mathf.Clamp(Time.time - lastChange, 0f, 1f));
 	}
 	
 	public void OnDGUI ()
@@ -129,8 +129,7 @@ public class CustomizeManager : MonoBehaviour, IGUI
 		// through PlayerPrefs.
 		if (!isOwned[currentOutfit])
 		{
-			bool pressed = GUI.Button(new Rect(DGUI.GridWidth * 8, DGUI.GridHeight * 11, DGUI.GridWidth * 5, DGUI.GridHeight * 2), "BUY");
-			if (pressed)
+			if (GUI.Button(new Rect(DGUI.GridWidth * 8, DGUI.GridHeight * 11, DGUI.GridWidth * 5, DGUI.GridHeight * 2), "BUY"))
 			{
 				PlayerPrefs.SetInt("BuyOutfit", currentOutfit);
 				Application.LoadLevel("menu");
@@ -211,10 +210,10 @@ public class CustomizeManager : MonoBehaviour, IGUI
 	void SetOutfit (int i)
 	{
 		lastChange = Time.time;
-		((Renderer)meshRenderer).material.SetTexture("_AlterTex", ((Renderer)meshRenderer).material.GetTexture("_MainTex"));
-		((Renderer)meshRenderer).material.SetTexture("_MainTex", outfits[i].mainTexture);
-		((Renderer)meshRenderer).material.SetFloat("_Phase", 0f);
-		((Renderer)meshRenderer).material.SetTextureOffset("_DissolveTex", new Vector2(Random.Range(0f, 1f), Random.Range(0f, 1f)));
+		meshRenderer.material.SetTexture("_AlterTex", meshRenderer.material.GetTexture("_MainTex"));
+		meshRenderer.material.SetTexture("_MainTex", outfits[i].mainTexture);
+		meshRenderer.material.SetFloat("_Phase", 0f);
+		meshRenderer.material.SetTextureOffset("_DissolveTex", new Vector2(Random.Range(0f, 1f), Random.Range(0f, 1f)));
 		
 		// Only owned outfits are saved as selected, so a previewed outfit is not kept after
 		// leaving the screen.
@@ -226,7 +225,7 @@ public class CustomizeManager : MonoBehaviour, IGUI
 	
 	void SetFlag (int f)
 	{
-		((Renderer)meshRenderer).materials[1].SetTextureOffset("_MainTex", Utility.GetFlagOffset(f));
+		meshRenderer.materials[1].SetTextureOffset("_MainTex", Utility.GetFlagOffset(f));
 		PlayerPrefs.SetInt("Flag", f);
 	}
 }
