@@ -86,11 +86,11 @@ public class NotificationManager : MonoBehaviour
 		RegisterNotification();
 	}
 
-    void HandleNotificationEvent(string obj)
+    void HandleNotificationEvent(string extraData)
     {
-        if(obj != null){
+        if(extraData != null){
 			
-			string[] results = obj.Split(':');
+			string[] results = extraData.Split(':');
 			int id = int.Parse(results[0]);
 			string notId = results[1];
 			
@@ -98,19 +98,19 @@ public class NotificationManager : MonoBehaviour
 				coinToGive = -1;
 				switch(notId){
 				case "NotificationOneDay":
-					coinToGive = 300;
+					coinToGive = Constants.NotificationOneDayReward;
 					break;
 				case "NotificationThreeDays":
-					coinToGive = 1000;
+					coinToGive = Constants.NotificationThreeDaysReward;
 					break;
 				case "NotificationOneWeek":
-					coinToGive = 4000;
+					coinToGive = Constants.NotificationOneWeekReward;
 					break;
 				case "NotificationTwoWeeks":
-					coinToGive = 10000;
+					coinToGive = Constants.NotificationTwoWeeksReward;
 					break;
 				case "NotificationOneMonth":
-					coinToGive = 20000;
+					coinToGive = Constants.NotificationOneMonthReward;
 					break;
 				default:
 					coinToGive = -1;
@@ -137,11 +137,11 @@ public class NotificationManager : MonoBehaviour
     }
 	
 	static void RegisterNotification(){
-		SetNotification(86400, "NotificationOneDay", 300);
-		SetNotification(259200, "NotificationThreeDays", 1000);
-		SetNotification(604800, "NotificationOneWeek", 4000);
-		SetNotification(1209600, "NotificationTwoWeeks", 10000);
-		SetNotification(2592000, "NotificationOneMonth", 20000);	
+		SetNotification(Constants.NotificationDelayOneDay, "NotificationOneDay", Constants.NotificationOneDayReward);
+		SetNotification(Constants.NotificationDelayThreeDays, "NotificationThreeDays", Constants.NotificationThreeDaysReward);
+		SetNotification(Constants.NotificationDelayOneWeek, "NotificationOneWeek", Constants.NotificationOneWeekReward);
+		SetNotification(Constants.NotificationDelayTwoWeeks, "NotificationTwoWeeks", Constants.NotificationTwoWeeksReward);
+		SetNotification(Constants.NotificationDelayOneMonth, "NotificationOneMonth", Constants.NotificationOneMonthReward);	
 	}
 	
 	public static void SetNotification(int delay, string id, int rewardAmount){
