@@ -53,9 +53,9 @@ public class ShopManager : MonoBehaviour, IGUI
 		if (!PlayerPrefs.HasKey("EquippedSecondaryShopIndex"))
 			PlayerPrefs.SetInt("EquippedSecondaryShopIndex", 0);
 		if (!PlayerPrefs.HasKey("EquippedPrimaryWeaponsIndex"))
-			PlayerPrefs.SetInt("EquippedPrimaryWeaponsIndex", 8);
+			PlayerPrefs.SetInt("EquippedPrimaryWeaponsIndex", Constants.DefaultPrimaryWeapon);
 		if (!PlayerPrefs.HasKey("EquippedSecondaryWeaponsIndex"))
-			PlayerPrefs.SetInt("EquippedSecondaryWeaponsIndex", 12);
+			PlayerPrefs.SetInt("EquippedSecondaryWeaponsIndex", Constants.DefaultSecondaryWeapon);
 
 		equippedPrimaryShopIndex = PlayerPrefs.GetInt("EquippedPrimaryShopIndex");
 		equippedPrimaryWeaponsIndex = PlayerPrefs.GetInt("EquippedPrimaryWeaponsIndex");
@@ -271,9 +271,9 @@ public class ShopManager : MonoBehaviour, IGUI
 						GUI.skin.button.fontSize = DGUI.FontSizeXXLarge;
 
 						if (GUI.Button(previousWeaponButton, leftArrow, clearstyle))
-							BrowseWeapons(false, (buySlot == 0) ? true : false);
+							BrowseWeapons(false, buySlot == 0);
 						if (GUI.Button(nextWeaponButton, rightArrow, clearstyle))
-							BrowseWeapons(true, (buySlot == 0) ? true : false);
+							BrowseWeapons(true, buySlot == 0);
 						GUI.skin.button.fontSize = DGUI.FontSizeXLarge;
 						//Damage
 						GUI.Label(shopDamageLabel, "Damage");
@@ -300,14 +300,14 @@ public class ShopManager : MonoBehaviour, IGUI
 						if (shopWeapons[shopWeaponIndex].IsOwned)
 						{
 							if (GUI.Button(buyWeaponButton, "Equip Weapon"))
-								EquipWeapon(shopWeaponIndex, (buySlot == 0) ? true : false);
+								EquipWeapon(shopWeaponIndex, buySlot == 0);
 						}
 						else
 						{
 							if (!LevelManager.instance.CanPlayerBuy(shopWeapons[shopWeaponIndex].Price))
 								GUI.enabled = false;
 							if (GUI.Button(buyWeaponButton, "Buy for ©" + shopWeapons[shopWeaponIndex].Price))
-								BuyWeapon(shopWeaponIndex, (buySlot == 0) ? true : false);
+								BuyWeapon(shopWeaponIndex, buySlot == 0);
 							GUI.enabled = true;
 						}
 
