@@ -11,9 +11,7 @@ public static class FileTools
 	/// </summary>
 	public static string Read(string path)
 	{
-		string s = string.Empty;
-		s = File.ReadAllText(path);
-		return s;
+		return File.ReadAllText(path);
 	}
 
 	/// <summary>
