@@ -47,7 +47,6 @@ public static class TransformExtension
 	/// </summary>
 	public static Transform[] GetAllChildrenRecursively(this Transform t)
 	{
-		Transform[] children = t.gameObject.GetComponentsInChildren<Transform>();		
-		return children;
+		return t.gameObject.GetComponentsInChildren<Transform>();
 	}
 }
