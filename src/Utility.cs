@@ -73,9 +73,9 @@ public class Utility
 	
 	public static float CurrentXPLevelUpRatio(int experiencePoints)
 	{
-		int a = LevelStartXP(experiencePoints);
-		int b = UntilNextLevel(experiencePoints);
-		return Mathf.Clamp((float)(experiencePoints - a)/(float)(b - a), 0, 1);	
+		int levelStart = LevelStartXP(experiencePoints);
+		int nextLevelStart = UntilNextLevel(experiencePoints);
+		return Mathf.Clamp((float)(experiencePoints - levelStart)/(float)(nextLevelStart - levelStart), 0, 1);	
 	}
 	
 	//Returns how much is required to level up
