@@ -31,9 +31,9 @@ public class XMLOp
 		XmlTextReader r = new XmlTextReader(sr);
 		// No resolver: DTDs and external entities in the text are not fetched.
 		r.XmlResolver = null;
-		List<T> a = (List<T>)ser.Deserialize(r);
+		List<T> list = (List<T>)ser.Deserialize(r);
 		sr.Close();
-		return a;
+		return list;
 	}
 	
 	public static object DeserializeFromXML<T>(string path)
@@ -42,8 +42,7 @@ public class XMLOp
 		StreamReader streamReader = new StreamReader(path);
 		try
 		{
-			object anyObj = ser.Deserialize(streamReader.BaseStream);
-			return anyObj;
+			return ser.Deserialize(streamReader.BaseStream);
 		}
 		finally
 		{
