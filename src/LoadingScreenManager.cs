@@ -13,7 +13,7 @@ public class LoadingScreenManager : MonoBehaviour, IGUI
     public GUISkin skin;
 
     private float progress;
-    private float val;
+    private float shownProgress;
     private int numberOfDots;
     private AsyncOperation asyncOp;
 
@@ -75,15 +75,15 @@ public class LoadingScreenManager : MonoBehaviour, IGUI
         if (asyncOp != null)
         {
             progress = Mathf.Max(progress, asyncOp.progress);
-            // Moves val toward progress by at most 0.5 per second without overshooting. At 60 fps
-            // that is about 0.008 per frame, so reaching 0.9 takes about 1.8 s.
-            val += Mathf.Min(progress - val, Mathf.Sign(progress - val) * 0.5f * Time.deltaTime);
-            // At val 0.9 the index is 12. The array needs enough sprites for the highest val
-            // reached.
-            progressBar.sprite = progressBars[Mathf.FloorToInt(val * 14f)];
+            // Moves shownProgress toward progress by at most 0.5 per second without overshooting.
+            // At 60 fps that is about 0.008 per frame, so reaching 0.9 takes about 1.8 s.
+            shownProgress += Mathf.Min(progress - shownProgress, Mathf.Sign(progress - shownProgress) * 0.5f * Time.deltaTime);
+            // At shownProgress 0.9 the index is 12. The array needs enough sprites for the highest
+            // shownProgress reached.
+            progressBar.sprite = progressBars[Mathf.FloorToInt(shownProgress * 14f)];
 
             // Lets the scene activate and stops further polling of the finished operation.
-            if (val >= 0.9f)
+            if (shownProgress >= 0.9f)
             {
                 asyncOp.allowSceneActivation = true;
                 asyncOp = null;
