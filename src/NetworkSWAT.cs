@@ -110,17 +110,17 @@ public class NetworkSWAT : Photon.MonoBehaviour
 		{
 			t = transform.FindChild("FPS").FindChild("Player");
 			PlayerManager.AddPlayer(PhotonNetwork.player.ID, t, null, string.Empty);
-			UnityEngine.Object.DestroyImmediate(transform.FindChild("SWAT").gameObject);
-			UnityEngine.Object.DestroyImmediate(GetComponent<WalkieTalkie>());
-			UnityEngine.Object.DestroyImmediate(GetComponent<PhotonView>());
-			UnityEngine.Object.DestroyImmediate(GetComponent<NetworkSWAT>());
+			DestroyImmediate(transform.FindChild("SWAT").gameObject);
+			DestroyImmediate(GetComponent<WalkieTalkie>());
+			DestroyImmediate(GetComponent<PhotonView>());
+			DestroyImmediate(GetComponent<NetworkSWAT>());
 			return;
 		}
 		gameObject.name += photonView.viewID;
 		if (!photonView.isMine)
 		{
-			UnityEngine.Object.DestroyImmediate(transform.FindChild("FPS").gameObject);
-			UnityEngine.Object.DestroyImmediate(GetComponent<TeamManager>());
+			DestroyImmediate(transform.FindChild("FPS").gameObject);
+			DestroyImmediate(GetComponent<TeamManager>());
 			t = transform.FindChild("SWAT");
 			if (photonView.owner != null)
 			{
@@ -139,7 +139,7 @@ public class NetworkSWAT : Photon.MonoBehaviour
 		else
 		{
 			pView = photonView;
-			UnityEngine.Object.DestroyImmediate(transform.FindChild("SWAT").gameObject);
+			DestroyImmediate(transform.FindChild("SWAT").gameObject);
 			t = transform.FindChild("FPS").FindChild("Player");
 			PlayerManager.AddPlayer(photonView.ownerId, t, this, photonView.owner.name);
 			control = t.GetComponent<InputControl>();
@@ -438,13 +438,13 @@ public class NetworkSWAT : Photon.MonoBehaviour
 		if (Time.time > lastBlood + nextBlood)
 		{
 			lastBlood = Time.time;
-			GameObject bloodEffect = (GameObject)UnityEngine.Object.Instantiate(blood, point, Quaternion.identity);
-			UnityEngine.Object.Destroy(bloodEffect, 2f);
+			GameObject bloodEffect = (GameObject)Instantiate(blood, point, Quaternion.identity);
+			Destroy(bloodEffect, 2f);
 			if (isLocal && isHeadshot && Time.time > nextSlowMotion)
 			{
 				nextSlowMotion = Time.time + UnityEngine.Random.Range(15, 22);
 				bloodEffect.GetComponent<ParticleSystem>().startDelay = Vector3.Distance(Camera.main.transform.position, point) / 2f;
-				GameObject slowMotionCamera = UnityEngine.Object.Instantiate((GameObject)Resources.Load("SlowMotionCamera"));
+				GameObject slowMotionCamera = Instantiate((GameObject)Resources.Load("SlowMotionCamera"));
 				slowMotionCamera.transform.position = point + normal * 1.25f;
 				slowMotionCamera.transform.forward = -normal;
 			}
@@ -462,7 +462,7 @@ public class NetworkSWAT : Photon.MonoBehaviour
 				animator.SetBool(SWATAnimStates.death, true);
 				return;
 			}
-			CreateRagdoll ragdoll = (UnityEngine.Object.Instantiate(deathPrefab, transform.position, transform.rotation) as GameObject).GetComponent<CreateRagdoll>();
+			CreateRagdoll ragdoll = (Instantiate(deathPrefab, transform.position, transform.rotation) as GameObject).GetComponent<CreateRagdoll>();
 			ragdoll.targetCharacter = t;
 			ragdoll.hitDirection = direction;
 			ragdoll.hitLimb = limb;
